@@ -1,0 +1,67 @@
+using UnityEngine;
+
+public class CheckPartsConveyor : CheckPartsBase
+{
+	private static readonly string Name = "CheckPartsConveyor";
+
+	protected override void Start()
+	{
+		this.gameObject.name = CheckPartsConveyor.Name;
+		base.Start();
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+	}
+
+	protected override GameObject CreatePrefab()
+	{
+		return Singleton<PartsPrefabManager>.Instance.Get(Define.Parts.Dash, 0);
+	}
+
+	/// <summary>
+	/// Free cell on plain floor at h 0, or above a HalfBlock, Block, Bridge or LightBlock; anything
+	/// else below rejects it.
+	/// </summary>
+	protected override bool Check(int x, int y, int h)
+	{
+		bool flg = false;
+
+		if (Singleton<GameManager>.Instance.IsSetObject(x, y, h) == false)
+		{
+			if (h == 0) {
+				if (Singleton<GameManager>.Instance.Floor[x, y] == Define.Floor.Normal) {
+					flg = true;
+				}
+			} else {
+				Define.Parts parts = Singleton<GameManager>.Instance.GetPartsFromSetObject(x, y, h - 1);
+				switch(parts)
+				{
+				case Define.Parts.HalfBlock:
+					flg = true;
+					break;
+				case Define.Parts.Block:
+					flg = true;
+					break;
+				case Define.Parts.Bridge:
+					flg = true;
+					break;
+				case Define.Parts.LightBlock:
+					flg = true;
+					break;
+				}
+			}
+		}
+
+		return flg;
+	}
+	
+	public override void ChangeMaterial(GameObject go, bool moving)
+	{
+		MaterialController con = go.GetComponent<MaterialController>();
+		if (con != null) {
+			con.ChangeMaterial(moving);
+		}
+	}
+}
