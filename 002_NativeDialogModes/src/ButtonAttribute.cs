@@ -5,7 +5,7 @@ using UnityEngine;
 /// Names a method to call and a label, with optional arguments, for an editor-side drawer to act
 /// on; this class only stores them.
 /// </summary>
-[AttributeUsage (AttributeTargets.Property, Inherited = true, AllowMultiple = true)]
+[AttributeUsage (AttributeTargets.Property | AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 public sealed class ButtonAttribute : PropertyAttribute
 {
 	public string Function { get; private set; }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Shared constants for the game. Most are readonly statics, so they are set when the class is
 /// first used and do not need recompiling elsewhere.
 /// </summary>
-public class Define {
+public partial class Define {
 
 	// Files
 	public static readonly string SAVE_FILE = Application.persistentDataPath + "/savedata.bin";
@@ -260,7 +260,7 @@ public class Define {
 
 	// Stage
 	public static readonly int MAX_STAGE = 75;
-	public static readonly int START_BONUS_STAGE = 77;
+	public const int START_BONUS_STAGE = 77;
 	public static readonly int MAX_BONUS_STAGE = 8;
 
 	// Stage Parts

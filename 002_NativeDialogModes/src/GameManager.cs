@@ -142,7 +142,7 @@ public class GameManager : Singleton<GameManager>
 	{
 		// 最大スクリーンサイズ設定
 		float scale = (float)Define.BASE_SCREEN_HEIGHT / Screen.height;
-		// Only scales down: screens taller than 1196 px render at 1196 px height, and shorter
+		// Only scales down: screens taller than 1920 px render at 1920 px height, and shorter
 		// screens keep native resolution.
 		if( scale > 1.0f )
 		{
@@ -542,7 +542,7 @@ public class GameManager : Singleton<GameManager>
 	/// </summary>
 	private void SetFloor()
 	{
-		// Rebuilt on every Reset. Stage floor coordinates outside 0..9 throw
+		// Rebuilt on every Reset. Stage floor coordinates outside 0..5 throw
 		// IndexOutOfRangeException here.
 		Floor = new Define.Floor[Define.FLOOR_X, Define.FLOOR_Y];
 
@@ -623,8 +623,8 @@ public class GameManager : Singleton<GameManager>
 		_Ball.Dir = _DirBall;
 
 		// Grid coordinates for a wall start lie just outside the floor. A left start sits at y =
-		// FLOOR_Y. A right start sits at x = FLOOR_X with y mirrored: start.x = 2 gives Y = 10 - 2
-		// - 1 = 7.
+		// FLOOR_Y. A right start sits at x = FLOOR_X with y mirrored: start.x = 2 gives Y = 6 - 2
+		// - 1 = 3.
 		if( stage.Start.left )
 		{
 			_Ball.X = stage.Start.x;
@@ -1389,7 +1389,7 @@ public class GameManager : Singleton<GameManager>
 	/// <returns></returns>
 	public bool IsFloor(int x, int y)
 	{
-		// Out-of-range coordinates, such as the wall positions at 10, count as no floor instead of
+		// Out-of-range coordinates, such as the wall positions at 6, count as no floor instead of
 		// throwing.
 		try
 		{
@@ -1712,7 +1712,7 @@ public class GameManager : Singleton<GameManager>
 		Singleton<FadeManager>.Instance.BlackOut(0.5f, () =>
 		{
 			// Runs after the fade. The static value carries the stage into the reloaded scene,
-			// wrapping 40 -> 1.
+			// wrapping 75 -> 1.
 			NextStageNo = StageNo + 1;
 
 			if (NextStageNo > Define.MAX_STAGE)
@@ -2121,7 +2121,7 @@ public class GameManager : Singleton<GameManager>
 
 	public void OnClearWindow()
 	{
-		// Save index 33 is checked for the bonus episode review trigger.
+		// Save index 80 is checked for the bonus episode review trigger.
 		const int Length_CalcNextEpisode = Define.START_BONUS_STAGE + 3;
 		
 		{

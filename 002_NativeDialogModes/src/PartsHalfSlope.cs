@@ -65,12 +65,12 @@ public class PartsHalfSlope : PartsBase
 		if( SetData.Dir != _Ball.Dir )
 		{
 			// 進行方向が逆だったら、上下と左右が逆なのでその指定
-			// (_ballDir.None ⇔ _setData.Direction.Up) :または:
-			// (_ballDir.Up   ⇔ _setData.Direction.None) :または:
+			// (_ballDir.Down ⇔ _setData.Direction.Up) :または:
+			// (_ballDir.Up   ⇔ _setData.Direction.Down) :または:
 			// (_ballDir.Right ⇔ _setData.Direction.Left) :または:
 			// (_ballDir.Left ⇔ _setData.Direction.Right)
-			if( ( _Ball.Dir == Define.Direction.None && SetData.Dir == Define.Direction.Up ) ||
-				( _Ball.Dir == Define.Direction.Up && SetData.Dir == Define.Direction.None ) ||
+			if( ( _Ball.Dir == Define.Direction.Down && SetData.Dir == Define.Direction.Up ) ||
+				( _Ball.Dir == Define.Direction.Up && SetData.Dir == Define.Direction.Down ) ||
 				( _Ball.Dir == Define.Direction.Right && SetData.Dir == Define.Direction.Left ) ||
 				( _Ball.Dir == Define.Direction.Left && SetData.Dir == Define.Direction.Right ) )
 			{

@@ -222,9 +222,9 @@ public class PartsPanel : MonoBehaviour
 		{
 			int id = (int)Singleton<TutorialManager>.Instance.CurrentParam;
 
-			// Tutorial param 0 targets QuarterBlock, param 1 targets HalfBlock; no other part is
+			// Tutorial param 0 targets HalfSlope, param 1 targets HalfBlock; no other part is
 			// ever a tutorial target.
-			if( Parts == Define.Parts.QuarterBlock && id == 0 )
+			if( Parts == Define.Parts.HalfSlope && id == 0 )
 			{
 				return true;
 			}

@@ -99,7 +99,7 @@ public class UndoButton : MonoBehaviour
         {
             // チュートリアル中
             if ((Singleton<TutorialManager>.Instance.CurrentCmd == TutorialCommand.Cmd.TapButton)
-             && (Singleton<TutorialManager>.Instance.CurrentParam == 9))
+             && ((int)Singleton<TutorialManager>.Instance.CurrentParam == 9))
             {
                 // During the tutorial, only a TapButton command with parameter 9 accepts this tap.
                 // It marks the tutorial action as done and then undoes.
