@@ -10,14 +10,14 @@ namespace Player
 {
 	public static class Scenes
 	{
-		/// <summary>Loads the data and prefabs, registers the three scenes and opens the title.</summary>
-		public static void Boot()
+		/// <summary>Loads the data and prefabs, registers the three scenes and opens the first (the title at a start).</summary>
+		public static void Boot(string first = "title")
 		{
 			Assets.Load();
 			EngineHost.RegisterScene("title", Title);
 			EngineHost.RegisterScene("stage_select", StageSelect);
 			EngineHost.RegisterScene("game", Game);
-			EngineHost.OpenScene("title");
+			EngineHost.OpenScene(first);
 		}
 
 		// ------------------------------------------------------------------------------------------------
