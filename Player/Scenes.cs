@@ -268,7 +268,6 @@ namespace Player
 			tutorial.TextPanel = Node(hud, "tutorial_text").AddComponent<TutorialText>();
 			Label(tutorial.TextPanel.gameObject, "text", "");
 			tutorial.TextPanel.Arrow = Node(tutorial.TextPanel.gameObject, "arrow", false);
-			tutorial.TextPanel.gameObject.SetActive(false);
 			tutorial.ButtonStartRed = Node(hud, "red_start", false);
 			tutorial.RedPartsPanel = Node(hud, "red_parts", false);
 			tutorial.RedArrow = Node(hud, "red_arrow", false);

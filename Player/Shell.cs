@@ -245,7 +245,7 @@ namespace Player
 		// ------------------------------------------------------------------------------------------------
 		// show
 		// ------------------------------------------------------------------------------------------------
-		static readonly string[] Windows = { "menu_confirm", "menu_ext", "menu", "parts_operate", "clear", "wait", "failed", "step1", "step2", "step3", "screenshot", "review", "gimmick", "tutorial_text" };
+		static readonly string[] Windows = { "menu_confirm", "menu_ext", "menu", "parts_operate", "clear", "wait", "failed", "step1", "step2", "step3", "screenshot", "review", "gimmick" };
 
 		public void Show()
 		{

@@ -30,7 +30,9 @@ public static class TestGame
 		}
 		GameManager.NextStageNo = stage;
 		Scenes.Boot(first);
-		WaitFor(() => FadeManager.Instance != null && FadeManager.Instance.IsTransition, 10f);
+		// Ready when the scene's fade-in has ended (a game stage first lays and captures its answer, black).
+		EngineHost.Step(2);
+		WaitFor(() => FadeManager.Instance.IsTransition && FadeManager.Instance.GetFade() != FadeManager.Fade.FadeOut, 10f);
 	}
 
 	/// <summary>Runs the Player's commands, one a line.</summary>
