@@ -4,15 +4,16 @@ using Xunit;
 
 public class PlacementTests
 {
-	/// <summary>Stage 3 (a flat floor) with the given parts in stock, rebuilt through GameManager.Reset.</summary>
+	/// <summary>Stage 3 (a flat floor) with the given parts in stock, loaded again as the game reloads a stage.</summary>
 	static void StageWith(params Define.Parts[] kinds)
 	{
 		TestGame.Start("game", 3);
 		StageAsset.StageData stage = GameManager.Instance.StageData.Stage[3];
 		stage.Parts = new List<StageAsset.PartsData>();
 		foreach (Define.Parts kind in kinds) stage.Parts.Add(new StageAsset.PartsData { parts = kind, num = 2 });
-		GameManager.Instance.Reset();
-		EngineHost.Step(2);
+		GameManager.NextStageNo = 3;
+		Application.LoadLevel("game");
+		TestGame.WaitReady();
 	}
 
 	/// <summary>The cells the selected kind's previews stand on.</summary>

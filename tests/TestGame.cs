@@ -30,7 +30,12 @@ public static class TestGame
 		}
 		GameManager.NextStageNo = stage;
 		Scenes.Boot(first);
-		// Ready when the scene's fade-in has ended (a game stage first lays and captures its answer, black).
+		WaitReady();
+	}
+
+	/// <summary>Waits for a loaded scene's fade-in to end (a game stage first lays and captures its answer, black).</summary>
+	public static void WaitReady()
+	{
 		EngineHost.Step(2);
 		WaitFor(() => FadeManager.Instance.IsTransition && FadeManager.Instance.GetFade() != FadeManager.Fade.FadeOut, 10f);
 	}
