@@ -278,7 +278,6 @@ namespace Player
 			game.ClearObject = clear;
 			clear.SS = shot;
 			clear.SelectPanel = Node(clear.gameObject, "select");
-			clear.TextComplate = Label(clear.SelectPanel, "complete", "COMPLETE");
 			clear.NextStageButton = Press(clear.SelectPanel, "next", clear.OnNext);
 			clear.StageSelect = Press(clear.SelectPanel, "stage_select", clear.OnStageSelect);
 			clear.Close = Press(clear.SelectPanel, "close", clear.OnClose);
@@ -287,6 +286,7 @@ namespace Player
 			clear.Gauge = Node(clear.WaitPanel, "gauge").AddComponent<Slider>();
 			clear.Percent = Label(clear.WaitPanel, "percent", "");
 			clear.TextWaiting = Label(clear.WaitPanel, "waiting", "");
+			clear.TextComplate = Label(clear.WaitPanel, "complete", "COMPLETE");
 			clear.PlayButton = Press(clear.WaitPanel, "play", clear.OnPlay);
 			clear.PlayButton.interactable = false;
 			clear.gameObject.SetActive(false);
