@@ -197,15 +197,21 @@ namespace Player
 			return Mathf.RoundToInt(p.x) == x && Mathf.RoundToInt(p.z) == y && Mathf.RoundToInt(p.y * 2f) == h;
 		}
 
-		/// <summary>A drag on a UI element by (dx, dy) pixels over a third of a second, with the mouse following.</summary>
+		/// <summary>
+		/// A drag on a UI element by (dx, dy) pixels over a third of a second, with the mouse following. As Unity's event
+		/// system does, the drag goes to the nearest object up from the element that takes drags (a scroll view around a button).
+		/// </summary>
 		public void Drag(GameObject go, float dx, float dy)
 		{
 			if (!go.activeInHierarchy) throw new ArgumentException(EngineHost.PathOf(go) + " is not shown");
+			GameObject target = go;
+			while (target.GetComponent<IDragHandler>() == null && target.transform.parent != null) target = target.transform.parent.gameObject;
+			if (target.GetComponent<IDragHandler>() == null) target = go;
 			Vector3 from = ScreenPoint(go);
 			PointerEventData e = new PointerEventData(null) { position = from, pressPosition = from, pointerEnter = go, pointerPress = go, lastPress = go };
 			EngineHost.SetMouse(from, true, true, false);
 			foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(e);
-			foreach (IBeginDragHandler h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
+			foreach (IBeginDragHandler h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(e);
 			EngineHost.Step();
 			const int steps = 20;
 			for (int i = 1; i <= steps; i++)
@@ -213,11 +219,11 @@ namespace Player
 				Vector3 p = from + new Vector3(dx * i / steps, dy * i / steps, 0f);
 				e.position = p;
 				EngineHost.SetMouse(p, false, true, false);
-				foreach (IDragHandler h in go.GetComponents<IDragHandler>()) h.OnDrag(e);
+				foreach (IDragHandler h in target.GetComponents<IDragHandler>()) h.OnDrag(e);
 				EngineHost.Step();
 			}
 			EngineHost.SetMouse(e.position, false, false, true);
-			foreach (IEndDragHandler h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
+			foreach (IEndDragHandler h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(e);
 			foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(e);
 			EngineHost.Step();
 			EngineHost.SetMouse(e.position, false, false, false);
@@ -252,6 +258,12 @@ namespace Player
 			FadeManager fade = UnityEngine.Object.FindObjectOfType(typeof(FadeManager)) as FadeManager;
 			_Out.WriteLine("scene {0}  frame {1}  fade {2}{3}", EngineHost.LoadedScene, EngineHost.Frame,
 				fade == null ? "-" : fade.GetFade().ToString(), fade != null && fade.IsTransition ? " (input open)" : "");
+			SoundManager sound = SoundManager.Instance;
+			if (sound != null && SaveManager.Instance != null)
+			{
+				AudioSource bgm = sound.transform.FindChild("bgm").GetComponent<AudioSource>();
+				_Out.WriteLine("  sound: setting {0}  bgm playing {1} volume {2:0.00}", SaveManager.Instance.Config.IsBgm ? "on" : "off", bgm.isPlaying, bgm.volume);
+			}
 			int page = 0;
 			List<string> stages = new List<string>();
 			foreach (GameObject go in EngineHost.AllObjects.Where(g => g.activeInHierarchy))
@@ -281,7 +293,7 @@ namespace Player
 				int locked = EngineHost.AllObjects.Count(g => g.activeInHierarchy && g.name == "lock");
 				_Out.WriteLine("  page {0}  released: {1}  locked: {2}", page, string.Join(" ", stages), locked);
 			}
-			foreach (GameObject go in EngineHost.AllObjects.Where(g => g.activeInHierarchy && Windows.Contains(g.name)))
+			foreach (GameObject go in EngineHost.AllObjects.Where(g => g.activeInHierarchy && Windows.Contains(g.name) && !Mark(g)))
 			{
 				_Out.WriteLine("  open {0}", Indexed(go));
 			}
@@ -314,6 +326,13 @@ namespace Player
 				SaveManager.StageData s = save.Stage[game.StageNo];
 				_Out.WriteLine("  save: released {0} clear {1} hint {2}", s.IsReleased, s.IsClear, s.IsHint);
 			}
+		}
+
+		/// <summary>A stage panel's clear mark or a button of the extension menu, not a window.</summary>
+		static bool Mark(GameObject go)
+		{
+			Transform parent = go.transform.parent;
+			return parent != null && (parent.name == "up" || parent.name == "menu_ext");
 		}
 
 		static IEnumerable<PartsBase> Placed(Transform root)
