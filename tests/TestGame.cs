@@ -13,7 +13,9 @@ public static class TestGame
 	public static readonly StringWriter Log = new StringWriter();
 	public static readonly Shell Shell = new Shell(Log);
 
-	static TestGame()
+	/// <summary>Runs as the test assembly loads, before any test reads Define (whose SAVE_FILE takes the data path once).</summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void SetDataPath()
 	{
 		EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 		EngineHost.Output = Log;
