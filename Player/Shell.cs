@@ -307,6 +307,20 @@ namespace Player
 					Delegate move = (Delegate)typeof(Ball).GetField("_Move", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ball);
 					_Out.WriteLine("  ball ({0} {1} {2}) {3} {4}", ball.X, ball.Y, ball.H, ball.Dir, move == null ? "waiting" : move.Method.Name);
 				}
+				// The tutorial's step and the red marks it shows; the camera's angles and whether its drag arrow is shown.
+				TutorialManager tutorial = TutorialManager.Instance;
+				if (tutorial != null && tutorial.IsTutorial)
+				{
+					object param = tutorial.CurrentParam;
+					_Out.WriteLine("  tutorial {0} {1}  marks: {2}", tutorial.CurrentCmd, param is Array ? string.Join(" ", ((Array)param).Cast<object>()) : param,
+						string.Join(" ", EngineHost.AllObjects.Where(g => g.activeInHierarchy && (g.name == "red" || g.name.StartsWith("red_"))).Select(g => g.name == "red" ? g.transform.parent.name + "/red" : g.name)));
+				}
+				CameraControll camera = UnityEngine.Object.FindObjectOfType(typeof(CameraControll)) as CameraControll;
+				if (camera != null)
+				{
+					Vector3 e = camera.transform.eulerAngles;
+					_Out.WriteLine("  camera pitch {0:0.#} yaw {1:0.#}  stick {2}", e.x + 0f, e.y + 0f, !camera.Stick.activeInHierarchy ? "hidden" : camera.Stick.transform.GetChild(0).gameObject.activeSelf ? "arrow" : "natural");
+				}
 			}
 			SaveManager save = SaveManager.Instance;
 			if (save != null && game != null && game.PartsList != null)
