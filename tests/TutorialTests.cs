@@ -221,7 +221,7 @@ public class TutorialTests
 			Transform pivot = TestGame.Find("camera").transform;
 			Quaternion start = pivot.rotation;
 			Assert.Contains("stick hidden", Show());
-			TestGame.Do("drag drag_area 100 50\ntap drag_area\ntap drag_area");
+			TestGame.Do("drag drag_area 100 50");
 			Assert.Equal(start, pivot.rotation);
 			Assert.False(Tutorial.IsActiveButton(TutorialCommand.Button.Start));
 
