@@ -255,6 +255,8 @@ namespace Player
 			Circle(hud, "btn_reset", game.OnReset);
 			Circle(hud, "btn_hint", hint.OnHint);
 			Circle(hud, "btn_screenshot", shot.OnOpen);
+			Press(hud, "debug_prev", game.PrevStage);
+			Press(hud, "debug_next", game.NextStage);
 
 			control.Stick = Node(hud, "stick");
 			Node(control.Stick, "stick", false);
@@ -373,7 +375,7 @@ namespace Player
 		{
 			GameObject tile = EngineHost.CreateChild(parent, name);
 			tile.transform.localPosition = local;
-			tile.AddComponent<MeshRenderer>();
+			tile.AddComponent<MeshRenderer>().material = new Material(name);
 			tile.AddComponent<StageMaterialController>();
 		}
 

@@ -300,6 +300,16 @@ namespace Player
 					}
 				}
 				_Out.WriteLine("  placed: {0}", placed.Count == 0 ? "none" : string.Join(", ", placed));
+				GameObject previews = GameObject.Find(Define.GO_NAME_PARTS_DUMMY);
+				int count = previews == null ? 0 : Placed(previews.transform).Count();
+				if (game.SelectParts != Define.Parts.None || count > 0)
+				{
+					_Out.WriteLine("  selected: {0}, {1} previews", game.SelectParts, count);
+				}
+				if (GameObject.Find(Define.GO_PATH_DELETE_CTRL) != null)
+				{
+					_Out.WriteLine("  delete mode");
+				}
 				GameObject ballObject = GameObject.Find(Define.GO_NAME_BALL);
 				Ball ball = ballObject == null ? null : ballObject.GetComponent<Ball>();
 				if (ball != null)
