@@ -261,6 +261,7 @@ public class GameManager : Singleton<GameManager>
 
 		// ステージのパーツ作成
 		CreateStage();
+		ResetTunnel();
 
 		// 床情報作成
 		SetFloor();
@@ -646,9 +647,9 @@ public class GameManager : Singleton<GameManager>
 	{
 		StageAsset.StageData stage = _CurrentStage;
 
-		// Dummies and the switch goal are registered only on the first build after Reset.
-		// RestartBall calls this with _GoalComp already set, and _Object already holds those
-		// entries.
+		// Dummies are registered only on the first build after Reset. RestartBall calls this with
+		// _GoalComp already set and _Object already holding them; the switch goal, whose old entry
+		// RestartBall takes out, is registered again below.
 		bool isSetObject = (_GoalComp == null);
 
 		// 削除
@@ -1669,6 +1670,14 @@ public class GameManager : Singleton<GameManager>
 			}
 		}
 
+		// The old goal is destroyed only at the frame's end: its switch block and the dummies it
+		// carried go back now, and its entry leaves the cell to the goal built next.
+		PartsSwitchBlock goalBlock = _GoalComp.GetComponent<PartsSwitchBlock>();
+		if (goalBlock != null)
+		{
+			goalBlock.Restart();
+			RemoveObject(goalBlock.SetData);
+		}
 		CreateGoal();
 		ResetTunnel();
 		ResetSwitchBlock();
