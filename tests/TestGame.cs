@@ -21,13 +21,6 @@ public static class TestGame
 		EngineHost.Output = Log;
 	}
 
-	/// <summary>Sets the data folder as the test assembly loads: Define reads it once, whichever test touches Define first.</summary>
-	[System.Runtime.CompilerServices.ModuleInitializer]
-	internal static void Init()
-	{
-		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TestGame).TypeHandle);
-	}
-
 	/// <summary>A fresh world and save folder (or the save kept), opened at scene first; for "game" at stage.</summary>
 	public static void Start(string first = "title", int stage = -1, bool keepSave = false)
 	{
