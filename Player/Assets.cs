@@ -27,6 +27,8 @@ namespace Player
 		/// <summary>Registers every prefab, material and texture, and loads the stage and answer data.</summary>
 		public static void Load()
 		{
+			// A build's StreamingAssets folder ships next to it, read-only.
+			EngineHost.StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 			Stages = ScriptableObject.CreateInstance<StageAsset>();
 			Stages.Stage = Read<List<StageAsset.StageData>>("stage.json", "Stage");
 			foreach (StageAsset.StageData s in Stages.Stage)

@@ -39,7 +39,9 @@ namespace UnityEngine
 
 		static string _DataPath;
 		static bool _DataMade;
-		/// <summary>persistentDataPath (streamingAssetsPath is its "StreamingAssets"): set here, else env UNITY_DATA_PATH, else ./savedata; created on use.</summary>
+		/// <summary>streamingAssetsPath, the read-only files the build ships: set here, else DataPath's "StreamingAssets".</summary>
+		public static string StreamingAssetsPath;
+		/// <summary>persistentDataPath: set here, else env UNITY_DATA_PATH, else ./savedata; created on use.</summary>
 		public static string DataPath
 		{
 			get

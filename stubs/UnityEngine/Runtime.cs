@@ -55,7 +55,7 @@ namespace UnityEngine
 		public static int targetFrameRate = -1;
 		internal static string _Level = "";
 		public static string persistentDataPath { get { return EngineHost.DataPath; } }
-		public static string streamingAssetsPath { get { return Path.Combine(EngineHost.DataPath, "StreamingAssets"); } }
+		public static string streamingAssetsPath { get { return EngineHost.StreamingAssetsPath ?? Path.Combine(EngineHost.DataPath, "StreamingAssets"); } }
 		public static string loadedLevelName { get { return _Level; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
