@@ -107,6 +107,7 @@ namespace Player
 			GameObject ball = Prefab<Ball>(Define.PATH_PREFAB_BALL);
 			Mesh(ball, "mesh", 0f, false).transform.localPosition = Vector3.zero;
 			GameObject start = Prefab<StartController>(Define.PATH_PREFAB_START);
+			Mesh(start, "mesh", 0f, false).AddComponent<StageMaterialController>().SetType = StageMaterialController.Type.Arrow;
 			EngineHost.CreateChild(start, "up");
 			EngineHost.CreateChild(start, "down");
 			foreach (string path in new[] { Define.PATH_PREFAB_TUNNEL0, Define.PATH_PREFAB_TUNNEL1 })
