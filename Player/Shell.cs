@@ -262,7 +262,10 @@ namespace Player
 			if (sound != null && SaveManager.Instance != null)
 			{
 				AudioSource bgm = sound.transform.FindChild("bgm").GetComponent<AudioSource>();
-				_Out.WriteLine("  sound: setting {0}  bgm playing {1} volume {2:0.00}", SaveManager.Instance.Config.IsBgm ? "on" : "off", bgm.isPlaying, bgm.volume);
+				// The stand-in's sources never end: an effect played since the scene loaded stays "playing".
+				AudioSource[] se = sound.transform.FindChild("se").GetComponents<AudioSource>();
+				_Out.WriteLine("  sound: setting {0}  bgm playing {1} volume {2:0.00}  se played: {3}", SaveManager.Instance.Config.IsBgm ? "on" : "off", bgm.isPlaying, bgm.volume,
+					string.Join(" ", Enumerable.Range(0, se.Length).Where(i => se[i].isPlaying).Select(i => (SoundManager.Se)i)));
 			}
 			int page = 0;
 			List<string> stages = new List<string>();
