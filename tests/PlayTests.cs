@@ -141,6 +141,12 @@ public class PlayTests
 		TestGame.Do("tap redo");
 		Assert.False(redo.interactable);
 
+		// A delete is a step of its own: undo brings the part back, redo takes it away again.
+		TestGame.Do("tap btn_delete\ntouch 0 5 0\ntap btn_delete\ntap undo");
+		Assert.Contains("placed: Arrow (0 3 0) Down, HalfSlope (0 5 0) Down\n", Show());
+		TestGame.Do("tap redo");
+		Assert.Contains("placed: Arrow (0 3 0) Down\n", Show());
+
 		TestGame.Do("tap btn_reset");
 		string shown = Show();
 		Assert.Contains("parts left: HalfSlope 1, HalfBlock 1, Arrow 1", shown);

@@ -100,6 +100,8 @@ public class PartsDeleteControler : MonoBehaviour
 					// OnDelete runs before Destroy so the part can unregister itself and remove
 					// any bridges it owns.
 					Destroy( target.gameObject );
+					// The board has lost the parts, so Undo can bring them back.
+					Singleton<HistoryManager>.Instance.Push();
 
 					// 記憶を忘れる
 					PreMeshComp = null;
