@@ -22,7 +22,7 @@ namespace Player
 		}
 
 		public const string Help =
-			"commands: tap <path> | touch <x> <y> <h> | drag <path> <dx> <dy> | wait <seconds> | button <path> <field> | show | quit";
+			"commands: tap <path> | touch <x> <y> <h> | drag <path> <dx> <dy> | wait <seconds> | button <path> <field> | set <path> <field> <value> | show | quit";
 
 		/// <summary>Reads commands until quit or the end of input.</summary>
 		public void Run(TextReader input)
@@ -54,6 +54,7 @@ namespace Player
 					case "drag": Need(a, 4); Drag(Find(a[1]), Float(a[2]), Float(a[3])); break;
 					case "wait": Need(a, 2); EngineHost.Step(Math.Max(1, (int)Math.Round(Float(a[1]) * 60f))); break;
 					case "button": Need(a, 3); InspectorButton(Find(a[1]), a[2]); break;
+					case "set": Need(a, 4); InspectorField(Find(a[1]), a[2], a[3]); break;
 					case "show": Show(); break;
 					case "quit": return false;
 					default: throw new ArgumentException(Help);
@@ -246,6 +247,27 @@ namespace Player
 				return;
 			}
 			throw new ArgumentException(EngineHost.PathOf(go) + " has no [Button] field " + field);
+		}
+
+		/// <summary>What the editor's inspector does for a public field: sets it on the object's component, the value converted to the field's type.</summary>
+		public void InspectorField(GameObject go, string field, string value)
+		{
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+			{
+				FieldInfo f = mb.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance);
+				if (f == null) continue;
+				try
+				{
+					f.SetValue(mb, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, value) : Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
+				}
+				catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+				{
+					throw new ArgumentException("not a " + f.FieldType.Name + ": " + value);
+				}
+				_Out.WriteLine("{0}.{1} = {2}", mb.GetType().Name, field, f.GetValue(mb));
+				return;
+			}
+			throw new ArgumentException(EngineHost.PathOf(go) + " has no public field " + field);
 		}
 
 		// ------------------------------------------------------------------------------------------------

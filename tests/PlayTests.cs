@@ -190,8 +190,7 @@ public class PlayTests
 		Assert.Equal(75, GameManager.Instance.StageNo);
 		TestGame.Do("tap debug_prev\nwait 2");
 		Assert.Equal(74, GameManager.Instance.StageNo);
-		GameManager.Instance.StageNo = 40;
-		TestGame.Do("button managers JumpButton\nwait 2");
+		TestGame.Do("set managers StageNo 40\nbutton managers JumpButton\nwait 2");
 		Assert.Equal(40, GameManager.Instance.StageNo);
 		Assert.Equal("WORLD 40", TestGame.Find("stage_no").GetComponent<Text>().text);
 	}
