@@ -159,17 +159,23 @@ namespace Player
 		{
 			Camera cam = Camera.main;
 			if (cam == null) throw new ArgumentException("no camera in this scene");
-			Vector3 sp = cam.WorldToScreenPoint(new Vector3(x + 0.5f, h * 0.5f + 0.25f, y + 0.5f));
+			Vector3? found = null;
 			foreach (Vector3 p in Samples(x, y, h))
 			{
 				Vector3 s = cam.WorldToScreenPoint(p);
 				RaycastHit hit;
 				if (Physics.Raycast(cam.ScreenPointToRay(s), out hit) && InCell(hit.collider.transform, x, y, h))
 				{
-					sp = s;
+					found = s;
 					break;
 				}
 			}
+			if (found == null)
+			{
+				_Out.WriteLine("cell ({0} {1} {2}) is hidden from the camera (turn the camera with drag)", x, y, h);
+				return;
+			}
+			Vector3 sp = found.Value;
 			EngineHost.SetMouse(sp, true, true, false);
 			EngineHost.Step();
 			EngineHost.SetMouse(sp, false, false, true);
