@@ -96,7 +96,9 @@ namespace Player
 			Part<PartsBridge>(Define.PATH_PREFAB_PARTS_BRIDGE, 0.5f, false);
 			Part<PartsLightBlock>(Define.PATH_PREFAB_PARTS_LIGHT_BLOCK, 0.5f, true);
 			Part<PartsLightBridge>(Define.PATH_PREFAB_PARTS_LIGHT_BRIDGE, 0.5f, false);
-			Part<PartsConveyor>(Define.PATH_PREFAB_PARTS_CONVEYOR, 0.5f, true).AddComponent<TexAnimConveyor>();
+			GameObject conveyorMesh = Part<PartsConveyor>(Define.PATH_PREFAB_PARTS_CONVEYOR, 0.5f, true);
+			conveyorMesh.AddComponent<TexAnimConveyor>();
+			conveyorMesh.AddComponent<StageMaterialController>().SetType = StageMaterialController.Type.Conveyor;
 			Elevator(Define.PATH_PREFAB_PARTS_ELEVATOR_BASE, PartsElevator.SetType.Base);
 			Elevator(Define.PATH_PREFAB_PARTS_ELEVATOR_UPPER, PartsElevator.SetType.Upper);
 			GameObject switchMesh = Part<PartsSwitch>(Define.PATH_PREFAB_PARTS_SWITCH, 0.5f, false);

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// マテリアル切り替え
 /// Sits on a part's mesh. Moving shows every material slot of its renderer with the moving material; not
-/// moving puts back the materials it had before the first switch.
+/// moving puts back the materials it had before the first switch, with a texture given to the part while it moved
+/// (the stage colour a StageMaterialController sets at Start).
 /// </summary>
 public class MaterialController : MonoBehaviour
 {
@@ -42,6 +43,15 @@ public class MaterialController : MonoBehaviour
 		else if (_Materials != null)
 		{
 			// 元に戻す
+			Material mat = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
+			Material[] now = mesh.materials;
+			for (int i = 0; i < now.Length && i < _Materials.Length; i++)
+			{
+				if (now[i].mainTexture != mat.mainTexture)
+				{
+					_Materials[i].mainTexture = now[i].mainTexture;
+				}
+			}
 			mesh.materials = _Materials;
 		}
 	}

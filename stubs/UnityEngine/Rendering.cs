@@ -16,6 +16,7 @@ namespace UnityEngine
 		internal Dictionary<string, Vector2> _Offsets = new Dictionary<string, Vector2>();
 		internal Dictionary<string, Texture> _Textures = new Dictionary<string, Texture>();
 		internal HashSet<string> _Keywords = new HashSet<string>();
+		[EngineState] internal Renderer _Owner;   // the renderer whose own copy this is
 
 		public Material(Shader shader) { this.shader = shader; color = Color.white; }
 		public Material(Material source)
@@ -55,19 +56,18 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		internal Material[] _Materials = new Material[0];
-		[EngineState] internal bool[] _Own;   // which slots hold this renderer's own copy
 
 		public Material sharedMaterial
 		{
 			get { return _Materials.Length > 0 ? _Materials[0] : null; }
-			set { if (_Materials.Length == 0) _Materials = new Material[1]; _Materials[0] = value; _Own = null; }
+			set { if (_Materials.Length == 0) _Materials = new Material[1]; _Materials[0] = value; }
 		}
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])_Materials.Clone(); }
-			set { _Materials = value == null ? new Material[0] : (Material[])value.Clone(); _Own = null; }
+			set { _Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
-		/// <summary>This renderer's own copy of its first material, made on first access, as Unity does.</summary>
+		/// <summary>This renderer's own copy of its first material, made on first access, as Unity does (a shared material set later is copied again).</summary>
 		public Material material
 		{
 			get { return _Materials.Length > 0 ? Own(0) : null; }
@@ -81,12 +81,11 @@ namespace UnityEngine
 				for (int i = 0; i < r.Length; i++) r[i] = Own(i);
 				return r;
 			}
-			set { sharedMaterials = value; if (value != null) { _Own = new bool[_Materials.Length]; for (int i = 0; i < _Own.Length; i++) _Own[i] = true; } }
+			set { sharedMaterials = value; }
 		}
 		Material Own(int i)
 		{
-			if (_Own == null || _Own.Length != _Materials.Length) _Own = new bool[_Materials.Length];
-			if (!_Own[i] && _Materials[i] != null) { _Materials[i] = new Material(_Materials[i]); _Own[i] = true; }
+			if (_Materials[i] != null && _Materials[i]._Owner != this) _Materials[i] = new Material(_Materials[i]) { _Owner = this };
 			return _Materials[i];
 		}
 	}
