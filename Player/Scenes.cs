@@ -143,9 +143,8 @@ namespace Player
 			CustomScrollRect scroll = Node(frame, "scroll").AddComponent<CustomScrollRect>();
 			GameObject context = Node(scroll.gameObject, "context");
 			scroll.content = context.GetComponent<RectTransform>();
-			scroll.verticalScrollbar = Node(frame, "scrollbar").AddComponent<Scrollbar>();
 			select.ScrollViewContext = context.transform;
-			select.ScrollBar = scroll.verticalScrollbar;
+			select.ScrollBar = Node(frame, "scrollbar").AddComponent<Scrollbar>();
 			select.PageButton = Node(ui, "page_button");
 			for (int i = 0; i < 4; i++)
 			{

@@ -64,7 +64,7 @@ namespace Player
 			{
 				_Out.WriteLine("? " + e.Message);
 			}
-			return !EngineHost.QuitRequested;
+			return true;
 		}
 
 		static void Need(string[] a, int n)

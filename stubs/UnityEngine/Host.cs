@@ -5,7 +5,7 @@
 // - Scene objects: inside a builder given to RegisterScene, use new GameObject(name), AddComponent<T>(),
 //   transform.SetParent(parent, false), then set the components' inspector fields. Awake/OnEnable are held
 //   back until the builder returns, then run for the whole scene (as a Unity scene load does), so fields set
-//   by the builder are seen by Awake. Outside a builder (or EngineHost.Build), AddComponent on an active scene
+//   by the builder are seen by Awake. Outside a builder, AddComponent on an active scene
 //   object calls Awake at once.
 // - UI objects with a RectTransform: new GameObject(name, typeof(RectTransform)), or
 //   EngineHost.CreateChild(parent, name, rect: true), or go.AddComponent<RectTransform>() (replaces the
@@ -34,8 +34,6 @@ namespace UnityEngine
 		public static readonly List<Exception> Errors = new List<Exception>();
 		/// <summary>When true, an exception from game code leaves Step() instead of being logged.</summary>
 		public static bool ThrowExceptions;
-		/// <summary>Set when the game calls Application.Quit().</summary>
-		public static bool QuitRequested;
 
 		static string _DataPath;
 		static bool _DataMade;
@@ -57,8 +55,6 @@ namespace UnityEngine
 			}
 			set { _DataPath = value == null ? null : Path.GetFullPath(value); _DataMade = false; }
 		}
-		/// <summary>Screen.width (default 1080).</summary>
-		public static int ScreenWidth { get { return Screen._Width; } set { Screen._Width = value; } }
 		/// <summary>Screen.height (default 1920).</summary>
 		public static int ScreenHeight { get { return Screen._Height; } set { Screen._Height = value; } }
 
@@ -68,8 +64,6 @@ namespace UnityEngine
 		public static void OpenScene(string name) { Engine.LoadNow(name); }
 		/// <summary>Name of the loaded scene (Application.loadedLevelName).</summary>
 		public static string LoadedScene { get { return Application._Level; } }
-		/// <summary>Runs build with Awake held back until it returns (as in a scene builder).</summary>
-		public static void Build(Action build) { Engine.Deferred(build); }
 
 		/// <summary>Makes asset answer Resources.Load(path).</summary>
 		public static void Register(string path, Object asset) { Resources._Assets[path] = asset; }
@@ -86,8 +80,6 @@ namespace UnityEngine
 		public static void Step() { Engine.Step(); }
 		/// <summary>Runs n frames.</summary>
 		public static void Step(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
-		/// <summary>Seconds of game time run (frames / 60).</summary>
-		public static float Time { get { return global::UnityEngine.Time.time; } }
 		/// <summary>Frames run since start or Reset.</summary>
 		public static int Frame { get { return global::UnityEngine.Time._Frames; } }
 
@@ -117,25 +109,12 @@ namespace UnityEngine
 			for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
 			return p;
 		}
-		/// <summary>A pointer click on go: calls its IPointerDown/Up/ClickHandler components (e.g. Button.onClick); false when none.</summary>
-		public static bool Click(GameObject go)
-		{
-			if (go == null || !go.activeInHierarchy) return false;
-			PointerEventData e = new PointerEventData(EventSystem.current) { pointerEnter = go, pointerPress = go, lastPress = go, rawPointerPress = go, clickCount = 1, eligibleForClick = true };
-			bool any = false;
-			foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) { any = true; Engine.Guard(() => h.OnPointerDown(e)); }
-			foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) { any = true; Engine.Guard(() => h.OnPointerUp(e)); }
-			foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) { any = true; Engine.Guard(() => h.OnPointerClick(e)); }
-			return any;
-		}
-
 		/// <summary>Destroys everything (DontDestroyOnLoad objects too), forgets scenes, resources, coroutines, errors,
 		/// the Android call log, and sets time back to 0 (screen size and DataPath stay).</summary>
 		public static void Reset()
 		{
 			Engine.Reset();
 			Errors.Clear();
-			QuitRequested = false;
 			lock (AndroidJavaObject.Calls) AndroidJavaObject.Calls.Clear();
 			Input._Pos = Vector3.zero; Input._Down = Input._Held = Input._Up = false;
 			global::UnityEngine.Time._Frames = 0;
@@ -143,7 +122,6 @@ namespace UnityEngine
 			Resources._Assets.Clear();
 			RenderTexture.active = null;
 			GUI.color = Color.white; GUI.matrix = Matrix4x4.identity;
-			Random.InitState(0);
 		}
 	}
 
@@ -160,7 +138,7 @@ namespace UnityEngine
 		static bool _InFrame, _InEof, _Loading, _Quiet;
 		static int _Defer;
 
-		internal const int WaitNextFrame = 0, WaitEndOfFrame = 1, WaitCoroutine = 2, WaitTime = 3;
+		internal const int WaitNextFrame = 0, WaitEndOfFrame = 1, WaitCoroutine = 2;
 
 		// ---- behaviour methods found by name, cached per type ----
 		internal sealed class BehaviourInfo { public MethodInfo Awake, Start, Update, LateUpdate, OnGUI, OnDestroy, OnEnable, OnDisable; }
@@ -206,7 +184,6 @@ namespace UnityEngine
 			EngineHost.Errors.Add(e);
 			EngineHost.Output.WriteLine("[Exception] " + e);
 		}
-		internal static void Guard(Action a) { try { a(); } catch (Exception e) { Report(e); } }
 		static void Call(MonoBehaviour mb, MethodInfo m)
 		{
 			if (m == null) return;
@@ -238,7 +215,7 @@ namespace UnityEngine
 				for (Type t = type; t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
 					foreach (FieldInfo f in t.GetFields(Any))
 					{
-						if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+						if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || !f.IsPublic) continue;
 						Type ft = f.FieldType;
 						if (ft == typeof(string) || ft.IsArray || typeof(UnityEventBase).IsAssignableFrom(ft)
 							|| (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -311,7 +288,7 @@ namespace UnityEngine
 		{
 			Transform old = go._Transform;
 			if (old is RectTransform r0) return r0;
-			RectTransform rt = new RectTransform { _GameObject = go, _Parent = old._Parent, _Children = old._Children, _LocalPosition = old._LocalPosition, _LocalRotation = old._LocalRotation, _LocalScale = old._LocalScale };
+			RectTransform rt = new RectTransform { _GameObject = go, _Parent = old._Parent, _Children = old._Children, _LocalPosition = old._LocalPosition, _LocalRotation = old._LocalRotation };
 			if (old._Parent != null) old._Parent._Children[old._Parent._Children.IndexOf(old)] = rt;
 			foreach (Transform c in rt._Children) c._Parent = rt;
 			go._Components[go._Components.IndexOf(old)] = rt;
@@ -441,7 +418,6 @@ namespace UnityEngine
 			if (y is WaitForEndOfFrame) { co._Wait = WaitEndOfFrame; co._Frame = _InFrame && !_InEof ? frame : frame + 1; }
 			else if (y is Coroutine w) { co._Wait = WaitCoroutine; co._WaitFor = w; }
 			else if (y is IEnumerator ie) { co._Wait = WaitCoroutine; co._WaitFor = StartCoroutine(mb, ie); }
-			else if (y is WaitForSeconds s) { co._Wait = WaitTime; co._Time = Time.time + s._Seconds; }
 			else { co._Wait = WaitNextFrame; co._Frame = frame + 1; }   // null, WWW (already done) and anything else
 		}
 		static void Finish(Coroutine co) { co._Done = true; co._Owner._Coroutines.Remove(co); }
@@ -455,8 +431,7 @@ namespace UnityEngine
 				bool ready = endOfFrame
 					? co._Wait == WaitEndOfFrame && co._Frame <= frame
 					: (co._Wait == WaitNextFrame && co._Frame <= frame)
-					  || (co._Wait == WaitCoroutine && (co._WaitFor == null || co._WaitFor._Done))
-					  || (co._Wait == WaitTime && Time.time >= co._Time - 1e-4f);
+					  || (co._Wait == WaitCoroutine && (co._WaitFor == null || co._WaitFor._Done));
 				if (ready) Advance(co);
 			}
 		}
@@ -581,7 +556,7 @@ namespace UnityEngine
 			dst.layer = src.layer;
 			dst._ActiveSelf = src._ActiveSelf;
 			Transform st = src._Transform, dt = dst._Transform;
-			dt._LocalPosition = st._LocalPosition; dt._LocalRotation = st._LocalRotation; dt._LocalScale = st._LocalScale;
+			dt._LocalPosition = st._LocalPosition; dt._LocalRotation = st._LocalRotation;
 			map[src] = dst; map[st] = dt;
 			pairs.Add(st); pairs.Add(dt);
 			foreach (Component c in src._Components)

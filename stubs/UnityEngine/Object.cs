@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal string _Name = "";
 
 		public virtual string name { get { return _Name; } set { _Name = value; } }
-		public int GetInstanceID() { return _Id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return _Id; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && _Destroyed); }
@@ -38,7 +37,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t) { Destroy(obj); }
 		/// <summary>Legacy alias of Destroy.</summary>
 		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 
 		/// <summary>Marks the object's root so LoadLevel keeps it.</summary>
 		public static void DontDestroyOnLoad(Object obj)
@@ -54,7 +52,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
-		public static Object[] FindObjectsOfType(Type type) { return new List<Component>(Engine.SceneComponents(type)).ToArray(); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, true, position, rotation); }
 		public static Object Instantiate(Object original) { return Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
@@ -288,11 +285,6 @@ namespace UnityEngine
 
 		/// <summary>Runs the routine up to its first yield now; it then resumes as the frames go.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine._Done = true; }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in _Coroutines) if (c._Routine == routine) c._Done = true;
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in _Coroutines) c._Done = true;
@@ -307,11 +299,9 @@ namespace UnityEngine
 		[EngineState] internal List<Transform> _Children = new List<Transform>();
 		[EngineState] internal Vector3 _LocalPosition = Vector3.zero;
 		[EngineState] internal Quaternion _LocalRotation = Quaternion.identity;
-		[EngineState] internal Vector3 _LocalScale = Vector3.one;
 
 		public Vector3 localPosition { get { return _LocalPosition; } set { _LocalPosition = value; } }
 		public Quaternion localRotation { get { return _LocalRotation; } set { _LocalRotation = value; } }
-		public Vector3 localScale { get { return _LocalScale; } set { _LocalScale = value; } }
 		public Vector3 localEulerAngles { get { return _LocalRotation.eulerAngles; } set { _LocalRotation = Quaternion.Euler(value); } }
 
 		/// <summary>World position: parent.rotation * local + parent.position (scale is not composed).</summary>
@@ -326,18 +316,6 @@ namespace UnityEngine
 			set { _LocalRotation = _Parent == null ? value : Quaternion.Inverse(_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale
-		{
-			get
-			{
-				Vector3 s = _LocalScale;
-				for (Transform p = _Parent; p != null; p = p._Parent) s = Vector3.Scale(s, p._LocalScale);
-				return s;
-			}
-		}
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Transform parent { get { return _Parent; } set { SetParent(value, true); } }
 		public Transform root { get { Transform t = this; while (t._Parent != null) t = t._Parent; return t; } }
@@ -362,10 +340,6 @@ namespace UnityEngine
 			if (worldPositionStays) { position = pos; rotation = rot; }
 			if (wasActive != go.activeInHierarchy || wasScene != go.InScene) Engine.HierarchyActiveChanged(go);
 		}
-		public void DetachChildren() { foreach (Transform c in _Children.ToArray()) c.SetParent(null, true); }
-		public void SetAsFirstSibling() { if (_Parent != null) { _Parent._Children.Remove(this); _Parent._Children.Insert(0, this); } }
-		public void SetAsLastSibling() { if (_Parent != null) { _Parent._Children.Remove(this); _Parent._Children.Add(this); } }
-		public int GetSiblingIndex() { return _Parent == null ? 0 : _Parent._Children.IndexOf(this); }
 
 		/// <summary>Child by relative path "a/b" (inactive children too); null when missing.</summary>
 		public Transform Find(string name)
@@ -383,7 +357,6 @@ namespace UnityEngine
 		}
 		/// <summary>Legacy alias of Find.</summary>
 		public Transform FindChild(string name) { return Find(name); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._Parent) if (t == p) return true; return false; }
 
 		/// <summary>Moves in self space (by rotation * (x,y,z)).</summary>
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
@@ -391,12 +364,5 @@ namespace UnityEngine
 		/// <summary>Rotates in self space (local rotation post-multiplied by Euler(x,y,z)).</summary>
 		public void Rotate(float x, float y, float z) { _LocalRotation = _LocalRotation * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z); }
-		public void LookAt(Vector3 target)
-		{
-			Vector3 d = target - position;
-			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d);
-		}
-		public Vector3 TransformPoint(Vector3 p) { return rotation * p + position; }
-		public Vector3 InverseTransformPoint(Vector3 p) { return Quaternion.Inverse(rotation) * (p - position); }
 	}
 }

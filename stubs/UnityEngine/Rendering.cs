@@ -11,18 +11,15 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Shader shader;
 		internal Dictionary<string, Color> _Colors = new Dictionary<string, Color>();
 		internal Dictionary<string, Vector2> _Offsets = new Dictionary<string, Vector2>();
 		internal Dictionary<string, Texture> _Textures = new Dictionary<string, Texture>();
 		internal HashSet<string> _Keywords = new HashSet<string>();
 		[EngineState] internal Renderer _Owner;   // the renderer whose own copy this is
 
-		public Material(Shader shader) { this.shader = shader; color = Color.white; }
 		public Material(Material source)
 		{
 			_Name = source._Name;
-			shader = source.shader;
 			mainTexture = source.mainTexture;
 			_Colors = new Dictionary<string, Color>(source._Colors);
 			_Offsets = new Dictionary<string, Vector2>(source._Offsets);
@@ -30,26 +27,15 @@ namespace UnityEngine
 			_Keywords = new HashSet<string>(source._Keywords);
 		}
 		/// <summary>Stand-in helper: a named white material.</summary>
-		public Material(string name) : this((Shader)null) { _Name = name; }
+		public Material(string name) { _Name = name; }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string name, Color c) { _Colors[name] = c; }
 		public Color GetColor(string name) { Color c; return _Colors.TryGetValue(name, out c) ? c : Color.white; }
-		public bool HasProperty(string name) { return _Colors.ContainsKey(name) || _Offsets.ContainsKey(name) || _Textures.ContainsKey(name); }
-		public void SetTexture(string name, Texture t) { if (name == "_MainTex") mainTexture = t; else _Textures[name] = t; }
-		public Texture GetTexture(string name) { Texture t; return name == "_MainTex" ? mainTexture : _Textures.TryGetValue(name, out t) ? t : null; }
 		public void SetTextureOffset(string name, Vector2 offset) { _Offsets[name] = offset; }
 		public Vector2 GetTextureOffset(string name) { Vector2 v; return _Offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public void EnableKeyword(string keyword) { _Keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { _Keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return _Keywords.Contains(keyword); }
 		internal override Object CloneAsset() { return new Material(this); }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { _Name = name }; }
 	}
 
 	public class Renderer : Component
@@ -91,8 +77,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class ParticleSystem : Component { }
 
 	public class Texture : Object
 	{
@@ -121,12 +105,6 @@ namespace UnityEngine
 			if (x < 0 || y < 0 || x >= _Width || y >= _Height) return;
 			int i = (y * _Width + x) * 4;
 			_Pixels[i] = B(c.r); _Pixels[i + 1] = B(c.g); _Pixels[i + 2] = B(c.b); _Pixels[i + 3] = format == TextureFormat.RGB24 ? (byte)255 : B(c.a);
-		}
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, _Width - 1); y = Mathf.Clamp(y, 0, _Height - 1);
-			int i = (y * _Width + x) * 4;
-			return new Color(_Pixels[i] / 255f, _Pixels[i + 1] / 255f, _Pixels[i + 2] / 255f, _Pixels[i + 3] / 255f);
 		}
 		static byte B(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
 
@@ -177,7 +155,6 @@ namespace UnityEngine
 		public static RenderTexture active;
 		public RenderTexture(int width, int height, int depth) { _Width = width; _Height = height; this.depth = depth; }
 		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Sprite : Object
@@ -192,9 +169,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public RenderTexture targetTexture;
-		public Color backgroundColor = Color.black;
 
 		/// <summary>The first active, enabled camera named "Main Camera", else the first active, enabled camera.</summary>
 		public static Camera main
@@ -229,7 +204,6 @@ namespace UnityEngine
 			Vector3 d = new Vector3((s.x - Screen.width * 0.5f) / f, (s.y - Screen.height * 0.5f) / f, 1f);
 			return new Ray(t.position, t.rotation * d);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 s) { Ray r = ScreenPointToRay(s); return r.origin + r.direction * (s.z / Vector3.Dot(r.direction, transform.forward)); }
 		/// <summary>Does nothing: there is no renderer here.</summary>
 		public void Render() { }
 	}
@@ -237,17 +211,13 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point, normal;
-		public float distance;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		/// <summary>Entry distance of the ray into this collider, or -1 for no hit.</summary>
-		internal virtual float Hit(Ray ray, out Vector3 normal) { normal = Vector3.zero; return -1f; }
+		internal virtual float Hit(Ray ray) { return -1f; }
 	}
 
 	/// <summary>An axis-aligned box at transform.position + center, size scaled by the lossy scale (rotation ignored).</summary>
@@ -256,33 +226,28 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		internal override float Hit(Ray ray, out Vector3 normal)
+		internal override float Hit(Ray ray)
 		{
-			normal = Vector3.zero;
-			Vector3 c = transform.position + center, h = Vector3.Scale(size, transform.lossyScale) * 0.5f;
+			Vector3 c = transform.position + center, h = size * 0.5f;
 			float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
 			float[] lo = { c.x - Math.Abs(h.x), c.y - Math.Abs(h.y), c.z - Math.Abs(h.z) }, hi = { c.x + Math.Abs(h.x), c.y + Math.Abs(h.y), c.z + Math.Abs(h.z) };
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = -1; float sign = 0f;
 			for (int i = 0; i < 3; i++)
 			{
 				if (Math.Abs(d[i]) < 1e-9f) { if (o[i] < lo[i] || o[i] > hi[i]) return -1f; continue; }
 				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				float s = -1f;
-				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; s = 1f; }
-				if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
+				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return -1f;
 			}
 			if (tmin < 0f) return -1f;   // starts inside, or behind
-			if (axis == 0) normal = new Vector3(sign, 0f, 0f); else if (axis == 1) normal = new Vector3(0f, sign, 0f); else normal = new Vector3(0f, 0f, sign);
 			return tmin;
 		}
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
 		/// <summary>Nearest hit among enabled colliders on active scene objects.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -293,48 +258,40 @@ namespace UnityEngine
 			foreach (Collider c in Engine.Colliders)
 			{
 				if (c._Destroyed || !c.enabled || !c._GameObject.InScene || !c._GameObject.activeInHierarchy) continue;
-				Vector3 n;
-				float t = c.Hit(ray, out n);
+				float t = c.Hit(ray);
 				if (t < 0f || t > best) continue;
 				best = t; found = true;
-				hitInfo = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t), normal = n };
+				hitInfo = new RaycastHit { collider = c };
 			}
 			return found;
 		}
 	}
 
-	public class AudioClip : Object { public float length; }
-
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1f;
 		internal bool _Playing;
 		/// <summary>True after Play() until Stop() (no clip ever ends here).</summary>
 		public bool isPlaying { get { return _Playing; } }
 		public void Play() { _Playing = true; }
 		public void Stop() { _Playing = false; }
-		public void Pause() { _Playing = false; }
-		public void PlayOneShot(AudioClip c) { }
 	}
 
 	public class Animation : Behaviour
 	{
 		internal bool _Playing;
-		public string playedClip;
 		public bool isPlaying { get { return _Playing; } }
 		/// <summary>Records that the default clip plays (there is no animation time here).</summary>
-		public bool Play() { _Playing = true; playedClip = ""; return true; }
-		public bool Play(string animation) { _Playing = true; playedClip = animation; return true; }
+		public bool Play() { _Playing = true; return true; }
+		public bool Play(string animation) { _Playing = true; return true; }
 		public void Stop() { _Playing = false; }
 	}
 
 	[Serializable]
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	/// <summary>A curve through its keys, linearly interpolated and clamped at both ends.</summary>
@@ -344,8 +301,6 @@ namespace UnityEngine
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public AnimationCurve() : this(new Keyframe[0]) { }
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1) { return new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1)); }
-		public int length { get { return keys.Length; } }
 		public float Evaluate(float time)
 		{
 			if (keys == null || keys.Length == 0) return 0f;
@@ -369,8 +324,6 @@ namespace UnityEngine
 		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static string TextArea(Rect position, string text) { return text; }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 
 	public static class GUIUtility

@@ -9,16 +9,14 @@ using UnityEngine.EventSystems;
 namespace UnityEngine
 {
 	/// <summary>A Transform with a UI rectangle. Get one with new GameObject(name, typeof(RectTransform)),
-	/// AddComponent&lt;RectTransform&gt;() (replaces the Transform) or EngineHost.CreateUI.</summary>
+	/// AddComponent&lt;RectTransform&gt;() (replaces the Transform) or EngineHost.CreateChild(parent, name, true).</summary>
 	public class RectTransform : Transform
 	{
 		public Vector2 anchoredPosition;
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
 		/// <summary>The local rectangle: size from sizeDelta, placed around the pivot.</summary>
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-		public void SetSizeWithCurrentAnchors(int axis, float size) { if (axis == 0) sizeDelta.x = size; else sizeDelta.y = size; }
 	}
 }
 
@@ -33,27 +31,19 @@ namespace UnityEngine.Events
 		internal abstract UnityEventBase Copy();
 	}
 
-	/// <summary>Listeners set up front (as in the inspector; kept by RemoveAllListeners) and added at run time.</summary>
+	/// <summary>Listeners added at run time, called in order.</summary>
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
-		List<UnityAction> _Persistent = new List<UnityAction>(), _Runtime = new List<UnityAction>();
+		List<UnityAction> _Runtime = new List<UnityAction>();
 		public void AddListener(UnityAction call) { _Runtime.Add(call); }
-		public void RemoveListener(UnityAction call) { _Runtime.Remove(call); }
-		public void RemoveAllListeners() { _Runtime.Clear(); }
-		/// <summary>Stand-in helper for the host: a listener as set in the inspector.</summary>
-		public void AddPersistentListener(UnityAction call) { _Persistent.Add(call); }
-		public int GetPersistentEventCount() { return _Persistent.Count; }
-		public int ListenerCount { get { return _Persistent.Count + _Runtime.Count; } }
 		public void Invoke()
 		{
-			foreach (UnityAction a in _Persistent.ToArray()) a();
 			foreach (UnityAction a in _Runtime.ToArray()) a();
 		}
 		internal override UnityEventBase Copy()
 		{
 			UnityEvent e = (UnityEvent)MemberwiseClone();
-			e._Persistent = new List<UnityAction>(_Persistent);
 			e._Runtime = new List<UnityAction>(_Runtime);
 			return e;
 		}
@@ -62,43 +52,21 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current;
-	}
+	public class EventSystem : UIBehaviour { }
 
-	public abstract class AbstractEventData
+	public class BaseEventData
 	{
-		protected bool m_Used;
-		public virtual bool used { get { return m_Used; } }
-		public virtual void Use() { m_Used = true; }
-		public virtual void Reset() { m_Used = false; }
-	}
-
-	public class BaseEventData : AbstractEventData
-	{
-		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-		public EventSystem eventSystem { get; private set; }
-		public GameObject selectedObject { get; set; }
+		public BaseEventData(EventSystem eventSystem) { }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject lastPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public Vector2 delta { get; set; }
-		public InputButton button { get; set; }
-		public int clickCount { get; set; }
-		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; }
-		public Camera pressEventCamera { get; set; }
 	}
 
 	public interface IEventSystemHandler { }
@@ -129,21 +97,17 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public Material material;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
 
-	public class Font : Object { }
-
 	public class Text : MaskableGraphic
 	{
 		public string text = "";
 		public int fontSize = 14;
 		public float lineSpacing = 1f;
-		public Font font;
 		/// <summary>Estimate: lines (newlines, and wrapping at the rect width: full-width glyphs one fontSize wide,
 		/// others half) times fontSize times lineSpacing.</summary>
 		public float preferredHeight
@@ -166,38 +130,21 @@ namespace UnityEngine.UI
 				return lines * fontSize * lineSpacing;
 			}
 		}
-		public float preferredWidth
-		{
-			get
-			{
-				float best = 0f;
-				foreach (string line in (text ?? "").Split('\n'))
-				{
-					float w = 0f;
-					foreach (char c in line) w += c < 0x2E80 ? fontSize * 0.5f : fontSize;
-					best = Math.Max(best, w);
-				}
-				return best;
-			}
-		}
 	}
 
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
-		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
-		public Graphic targetGraphic;
 		public virtual bool IsInteractable() { return interactable; }
 	}
 
@@ -218,21 +165,17 @@ namespace UnityEngine.UI
 	public class Slider : Selectable
 	{
 		public float minValue = 0f, maxValue = 1f;
-		public bool wholeNumbers;
 		float _Value;
 		public float value
 		{
 			get { return _Value; }
-			set { float v = Mathf.Clamp(value, minValue, maxValue); _Value = wholeNumbers ? Mathf.Round(v) : v; }
+			set { _Value = Mathf.Clamp(value, minValue, maxValue); }
 		}
-		public float normalizedValue { get { return maxValue == minValue ? 0f : (_Value - minValue) / (maxValue - minValue); } }
 	}
 
 	public class Scrollbar : Selectable
 	{
 		float _Value;
-		public float size = 0.2f;
-		public int numberOfSteps;
 		public float value { get { return _Value; } set { _Value = Mathf.Clamp01(value); } }
 	}
 
@@ -240,9 +183,7 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public RectTransform content;
-		public RectTransform viewport;
 		public bool horizontal = true, vertical = true;
-		public Scrollbar horizontalScrollbar, verticalScrollbar;
 		Vector2 _StartContent, _StartPointer;
 		bool _Dragging;
 
@@ -260,24 +201,5 @@ namespace UnityEngine.UI
 			content.anchoredPosition = new Vector2(_StartContent.x + (horizontal ? d.x : 0f), _StartContent.y + (vertical ? d.y : 0f));
 		}
 		public virtual void OnEndDrag(PointerEventData eventData) { _Dragging = false; }
-
-		/// <summary>0..1 across the content's scrollable width (content width minus view width).</summary>
-		public float horizontalNormalizedPosition
-		{
-			get { float r = Range(true); return r <= 0f ? 0f : Mathf.Clamp01(-content.anchoredPosition.x / r); }
-			set { float r = Range(true); if (content != null) content.anchoredPosition = new Vector2(-Mathf.Clamp01(value) * r, content.anchoredPosition.y); if (horizontalScrollbar != null) horizontalScrollbar.value = value; }
-		}
-		public float verticalNormalizedPosition
-		{
-			get { float r = Range(false); return r <= 0f ? 0f : Mathf.Clamp01(content.anchoredPosition.y / r); }
-			set { float r = Range(false); if (content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x, Mathf.Clamp01(value) * r); if (verticalScrollbar != null) verticalScrollbar.value = value; }
-		}
-		float Range(bool x)
-		{
-			if (content == null) return 0f;
-			RectTransform view = viewport != null ? viewport : transform as RectTransform;
-			float vs = view == null ? 0f : (x ? view.sizeDelta.x : view.sizeDelta.y);
-			return (x ? content.sizeDelta.x : content.sizeDelta.y) - vs;
-		}
 	}
 }
