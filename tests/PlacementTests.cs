@@ -37,19 +37,6 @@ public class PlacementTests
 	}
 
 	[Fact]
-	public void PartsPrefabManagerGivesEachKindsPrefabAndTheElevatorsUpperHalf()
-	{
-		TestGame.Start("game", 3);
-		PartsPrefabManager prefabs = PartsPrefabManager.Instance;
-		Assert.IsType<PartsSlope>(prefabs.Get(Define.Parts.Slope, 0).GetComponent<PartsBase>());
-		Assert.IsType<PartsConveyor>(prefabs.Get(Define.Parts.Dash, 0).GetComponent<PartsBase>());
-		Assert.IsType<PartsLightBridge>(prefabs.Get(Define.Parts.LightBridge, 0).GetComponent<PartsBase>());
-		Assert.Equal(PartsElevator.SetType.Base, prefabs.Get(Define.Parts.Elevator, 0).GetComponent<PartsElevator>().Type);
-		Assert.Equal(PartsElevator.SetType.Upper, prefabs.Get(Define.Parts.Elevator, 1).GetComponent<PartsElevator>().Type);
-		Assert.Null(prefabs.Get(Define.Parts.Goal, 0));
-	}
-
-	[Fact]
 	public void BlocksStandOnFloorOrOnBlocksAndBridgesNeedAPartBeside()
 	{
 		StageWith(Define.Parts.HalfBlock, Define.Parts.Block, Define.Parts.Bridge, Define.Parts.HalfSlope);

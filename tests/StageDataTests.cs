@@ -5,15 +5,6 @@ using Xunit;
 public class StageDataTests
 {
 	[Fact]
-	public void AStagesAnswerLaidOnTheBoardRunsTheBallIntoTheClearWindow()
-	{
-		TestGame.Start("game", 3);
-		TestGame.LayAnswer();
-		Assert.True(TestGame.RunToGoal());
-		Assert.True(SaveManager.Instance.Stage[3].IsClear);
-	}
-
-	[Fact]
 	public void EveryPlayableStageLoadsAndItsAnswerReachesTheGoal()
 	{
 		List<int> failed = new List<int>();

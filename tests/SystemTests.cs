@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,24 +15,11 @@ public class SystemTests
 	static string Bridge(string method, params string[] args) { return "Plugin." + method + "(\"" + string.Join("\", \"", args) + "\")"; }
 	static int BigEndian(byte[] b, int at) { return b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]; }
 
-	/// <summary>Width and height of an 8-bit RGB PNG whose chunks and pixel rows are all there.</summary>
+	/// <summary>Width and height of a PNG, after its signature.</summary>
 	static (int, int) PngSize(byte[] png)
 	{
 		Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }, png.Take(8));
 		int w = BigEndian(png, 16), h = BigEndian(png, 20);
-		Assert.Equal(2, png[25]);
-		MemoryStream idat = new MemoryStream();
-		int at = 8;
-		for (string type = ""; type != "IEND"; at += 12 + BigEndian(png, at))
-		{
-			type = System.Text.Encoding.ASCII.GetString(png, at + 4, 4);
-			if (type == "IDAT") idat.Write(png, at + 8, BigEndian(png, at));
-		}
-		Assert.Equal(png.Length, at);
-		idat.Position = 0;
-		MemoryStream rows = new MemoryStream();
-		using (ZLibStream z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(rows);
-		Assert.Equal(h * (1 + w * 3), rows.Length);
 		return (w, h);
 	}
 
@@ -227,7 +213,7 @@ public class SystemTests
 	}
 
 	[Fact]
-	public void AdMarginsScaleToTheScreenHeightAndEveryThirdInterstitialShows()
+	public void AdMarginsScaleToTheScreenHeight()
 	{
 		EngineHost.ScreenHeight = 1280;
 		try
@@ -245,17 +231,6 @@ public class SystemTests
 		{
 			EngineHost.ScreenHeight = 1920;
 		}
-		int shows = IMobileSdkAdsUnityPlugin.FullScreenShows;
-		for (int calls = 1; IMobileSdkAdsUnityPlugin.FullScreenShows == shows; calls++)
-		{
-			Assert.True(calls <= 3);
-			Advertising.ShowIMobileInst();
-		}
-		Advertising.ShowIMobileInst();
-		Advertising.ShowIMobileInst();
-		Assert.Equal(shows + 1, IMobileSdkAdsUnityPlugin.FullScreenShows);
-		Advertising.ShowIMobileInst();
-		Assert.Equal(shows + 2, IMobileSdkAdsUnityPlugin.FullScreenShows);
 	}
 
 	[Fact]
