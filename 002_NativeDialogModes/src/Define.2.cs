@@ -138,7 +138,7 @@ public partial class Define
 
 	public static Vector2 BASE_SCREEN = new Vector2( 640, 1136 );
 	/// <summary>
-	/// World units per pixel of the reference height: 10 / 1196 ≈ 0.00836.
+	/// World units per pixel of the reference height: 10 / 1920 ≈ 0.00521.
 	/// </summary>
 	public static float RATE_SCREEN = 1.0f / (float)BASE_SCREEN_HEIGHT * 10f;
 
