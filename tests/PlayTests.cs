@@ -121,6 +121,25 @@ public class PlayTests
 		string shown = Show();
 		Assert.Contains("parts left: HalfSlope 1, HalfBlock 1, Bridge 1", shown);
 		Assert.Contains("placed: none", shown);
+
+		// A collider one level under the part's mesh (as a switch's button) takes the whole part along, also one
+		// whose OnDelete only takes its record (DontDestroy).
+		TestGame.Do("tap btn_delete\ntap panel_halfblock\nwait 0.1\ntouch 2 2 0\ntap decide");
+		GameObject part = GameManager.Instance.GetParts(2, 2, 0).Object;
+		part.GetComponent<PartsBase>().DontDestroy = true;
+		GameObject button = new GameObject("button");
+		button.transform.SetParent(part.transform.FindChild("mesh"), false);
+		button.AddComponent<BoxCollider>().center = new Vector3(0f, 0.3f, 0f);
+		TestGame.Do("tap btn_delete\ntouch 2 2 0");
+		Assert.False(part);
+		Assert.Contains("placed: none", Show());
+
+		// A collider on a root object is passed over in delete mode and while placing.
+		GameObject ground = new GameObject("ground");
+		ground.transform.position = new Vector3(4f, 0f, 4f);
+		ground.AddComponent<BoxCollider>().center = new Vector3(0.5f, 0.5f, 0.5f);
+		TestGame.Do("touch 4 4 0\ntap btn_delete\ntap panel_halfblock\nwait 0.1\ntouch 4 4 0");
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]

@@ -222,10 +222,10 @@ public abstract class CheckPartsBase : MonoBehaviour {
 			// The collider sits on a mesh under the part, so this container is the grandparent.
 			// For deeper meshes it is the great-grandparent, and parent is lifted up one level so
 			// it always names the part.
-			if(parent.parent == this.gameObject.transform) {
+			if(parent != null && parent.parent == this.gameObject.transform) {
 				// 関係ないオブジェクトを除外
 				result = true;
-			} else if(parent.parent != null
+			} else if(parent != null && parent.parent != null
 				&& parent.parent.parent == this.gameObject.transform) {
 				// 配置込み部品の子オブジェクトを除外
 				result = true;

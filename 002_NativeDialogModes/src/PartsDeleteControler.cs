@@ -55,7 +55,7 @@ public class PartsDeleteControler : MonoBehaviour
 			// nested parts its grandparent.
 			Transform target = hitObject.transform.parent;		// 親オブジェクト
 																// 自身の親オブジェクトだったら処理を行う
-			if( target.parent == transform.parent || (target.parent != null && target.parent.parent == transform.parent) )
+			if( target != null && (target.parent == transform.parent || (target.parent != null && target.parent.parent == transform.parent)) )
 			{
 				// 以前のオブジェクトとは異なっていたら、マテリアルを戻す
 				MeshRenderer mesh = hitObject.GetComponent< MeshRenderer >();
@@ -99,7 +99,7 @@ public class PartsDeleteControler : MonoBehaviour
 					delParts.OnDelete();
 					// OnDelete runs before Destroy so the part can unregister itself and remove
 					// any bridges it owns.
-					Destroy( target.gameObject );
+					Destroy( delParts.gameObject );
 					// The board has lost the parts, so Undo can bring them back.
 					Singleton<HistoryManager>.Instance.Push();
 

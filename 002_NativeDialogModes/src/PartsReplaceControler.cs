@@ -57,8 +57,8 @@ public class PartsReplaceControler : MonoBehaviour
             Transform hit_obj = hit_child.transform.parent;
             // Only colliders whose part sits one or two levels below this object's parent are
             // taken; other hits are ignored.
-            if (hit_obj.parent == transform.parent ||
-                (hit_obj.parent != null && hit_obj.parent.parent == transform.parent))
+            if (hit_obj != null && (hit_obj.parent == transform.parent ||
+                (hit_obj.parent != null && hit_obj.parent.parent == transform.parent)))
             {
                 //仕掛けのdata取得--------------------------------------------
                 PartsBase parts = ((Component)hit_obj).gameObject.GetComponent<PartsBase>();
