@@ -136,7 +136,11 @@ public class MenuTests
 		TestGame.Do("wait 0.6");
 		Assert.Equal("100 %", Text("clear/wait/percent"));
 		Assert.True(Shown("clear/wait/complete"));
-		TestGame.Do("tap clear/wait/play");
+		// Opened again, Next makes Play wait again.
+		GameManager.Instance.OnClearWindow();
+		TestGame.Do("tap clear/select/next");
+		Assert.False(TestGame.Find("clear/wait/play").GetComponent<Button>().interactable);
+		TestGame.Do("wait 5.1\ntap clear/wait/play");
 		LoadedAt("game");
 		Assert.Equal(4, GameManager.Instance.StageNo);
 	}
@@ -327,7 +331,10 @@ public class MenuTests
 		TestGame.Do("tap clear/select/close\nwait 0.2");
 		Assert.False(Shown("clear"));
 		Assert.Equal(startY, ball.Y);
+		// Released since, stage 4 can be entered when the window opens again.
+		SaveManager.Instance.Stage[4].IsReleased = true;
 		Assert.True(TestGame.RunToGoal());
+		Assert.True(TestGame.Find("clear/select/next").GetComponent<Button>().interactable);
 		Assert.Equal(1, Count("event\tClear"));
 		TestGame.Do("tap clear/select/ss\nwait 1");
 		Assert.True(Shown("screenshot") && !Shown("clear"));

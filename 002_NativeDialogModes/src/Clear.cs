@@ -87,6 +87,7 @@ public class Clear : MonoBehaviour
 
         // The last stage has no next stage, and checking first keeps Stage[StageNo + 1] from being
         // read past the end.
+        NextStageButton.interactable = true;
         if (Singleton<GameManager>.Instance.StageNo >= Define.MAX_STAGE)
         {
             NextStageButton.interactable = false;
@@ -148,6 +149,7 @@ public class Clear : MonoBehaviour
             // Reset on each press so the bar always fills from 0 to 5 seconds.
             _Timer = 0.0f;
             //プログレスバーが回避するまで、次のステージボタンを押せないようにしている
+            PlayButton.interactable = false;
             TextWaiting.gameObject.SetActive(true);
             TextComplate.gameObject.SetActive(false);
             Advertising.ShowAdGenRect();
