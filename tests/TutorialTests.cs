@@ -321,10 +321,10 @@ public class TutorialTests
 		void OnNear() { Calls.Add("near"); }
 	}
 
-	static void Swipe(float x0, float y0, float x1, float y1)
+	static void Swipe(float x0, float y0, float x1, float y1, int frames = 1)
 	{
 		EngineHost.SetMouse(new Vector3(x0, y0, 0f), true, true, false);
-		EngineHost.Step();
+		EngineHost.Step(frames);
 		EngineHost.SetMouse(new Vector3(x1, y1, 0f), false, false, true);
 		EngineHost.Step();
 		EngineHost.SetMouse(new Vector3(x1, y1, 0f), false, false, false);
@@ -350,6 +350,8 @@ public class TutorialTests
 		Swipe(500f, 400f, 500f, 500f);
 		Swipe(500f, 500f, 500f, 400f);
 		Swipe(500f, 500f, 520f, 500f);
+		// Held longer than FlickTime: a slow drag, no flick.
+		Swipe(500f, 500f, 600f, 500f, 40);
 		Swipe(500f, 1500f, 600f, 1500f);
 		Assert.Equal(new[] { "right", "up" }, receiver.Calls);
 	}

@@ -22,6 +22,7 @@ public class Flick : MonoBehaviour
 
 	bool _IsTouch;
 	Vector3 _Pos;
+	float _Time;
 
 	void Start ()
 	{
@@ -43,6 +44,7 @@ public class Flick : MonoBehaviour
 			return;
 		}
 		this._Pos = Input.mousePosition;
+		this._Time = Time.time;
 		this._IsTouch = true;
 	}
 
@@ -59,9 +61,8 @@ public class Flick : MonoBehaviour
 		// Despite its name this holds the drag distance in pixels.
 		float sec = Vector3.Distance(this._Pos, pos);
 		int deg = getDeg(this._Pos, pos);
-		// This passes the duration of a single frame, not the time held, so the FlickTime check
-		// compares against a frame's length.
-		if(IsFlick(Time.deltaTime, sec))
+		// The time held since Down, so a slow drag is no flick.
+		if(IsFlick(Time.time - this._Time, sec))
 		{
 			foreach(FlickCallBackRule rule in rules)
 			{
