@@ -19,8 +19,7 @@ public class PartsGoal : PartsBase {
 		}
 		Reset();
 
-		// This reads SetData even though the check above allows it to be null.
-		if (SetData.h > 0) {
+		if (SetData != null && SetData.h > 0) {
 			Transform mesh = this.transform.FindChild("mesh");
 			if (mesh != null) {
 				Transform wall = mesh.FindChild("wall_shadow");

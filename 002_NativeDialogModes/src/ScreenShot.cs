@@ -14,7 +14,12 @@ public class ScreenShot : MonoBehaviour
     /// <summary>
     /// The file is deleted on destroy and close, and rewritten on each capture.
     /// </summary>
-    string _Path = Application.persistentDataPath + "/" + Define.PATH_NAME_SCREENSHOT;
+    string _Path;
+
+    void Awake()
+    {
+        _Path = Application.persistentDataPath + "/" + Define.PATH_NAME_SCREENSHOT;
+    }
 
     void Start()
     {
