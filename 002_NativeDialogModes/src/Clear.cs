@@ -85,9 +85,9 @@ public class Clear : MonoBehaviour
         SelectPanel.SetActive(true);
         WaitPanel.SetActive(false);
 
+        NextStageButton.interactable = true;
         // The last stage has no next stage, and checking first keeps Stage[StageNo + 1] from being
         // read past the end.
-        NextStageButton.interactable = true;
         if (Singleton<GameManager>.Instance.StageNo >= Define.MAX_STAGE)
         {
             NextStageButton.interactable = false;
