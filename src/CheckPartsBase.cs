@@ -154,7 +154,7 @@ public abstract class CheckPartsBase : MonoBehaviour {
 			ChangeMaterial(mesh.gameObject, true);
 
 			// ゲームオブジェクトのレイヤーを変更する
-			mesh.gameObject.layer = 8;
+			mesh.gameObject.layer = (int)Define.Layer.Selecting;
 		}
 	}
 	
@@ -286,7 +286,7 @@ public abstract class CheckPartsBase : MonoBehaviour {
 						
 						// 親を変更する
 						ChangeParent(_SelectedObject);
-						_SelectingMesh.layer = 9;	// レイヤーを変更する
+						_SelectingMesh.layer = (int)Define.Layer.Put;	// レイヤーを変更する
 						EnableMesh(_SelectingObject, true);
 						
 						// 設置された瞬間のアクションを設定する
@@ -366,7 +366,7 @@ public abstract class CheckPartsBase : MonoBehaviour {
 			// Same order as the move branch: reparent first so the part survives the Destroy of
 			// this container.
 			ChangeParent(_SelectedObject);
-			_SelectingMesh.layer = 9;	// レイヤーを変更する
+			_SelectingMesh.layer = (int)Define.Layer.Put;	// レイヤーを変更する
 
 			// プレハブに貼り付けた部品を戻す
 			var parts = _SelectedObject.GetComponent<PartsBase>();

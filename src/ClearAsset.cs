@@ -109,7 +109,7 @@ public class ClearAsset : ScriptableObject
 						if (trans != null) {
 							// The mesh child goes onto layer 9 so loaded parts render or are
 							// hit-tested the same as placed ones.
-							trans.gameObject.layer = 9;
+							trans.gameObject.layer = (int)Define.Layer.Put;
 						}
 					}
 					GameObject go2 = GameObject.Find(Define.GO_NAME_PARTS_FIXED);

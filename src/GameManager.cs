@@ -169,7 +169,7 @@ public class GameManager : Singleton<GameManager>
 		}
 
 		// Assumes StageNo >= 1. Stage 0 gives (-1) % 8 = -1, which is outside the enum.
-		this.StageColor = (Define.StageColor)((this.StageNo - 1) % 8);
+		this.StageColor = (Define.StageColor)((this.StageNo - 1) % (int)Define.StageColor.Max);
 
 		// Builds the stage once here. UpdateWaitAnswer may rebuild it after the hint answer
 		// texture exists.
@@ -2051,12 +2051,12 @@ public class GameManager : Singleton<GameManager>
 			return;
 		}
 
-		// During a tutorial the button only advances the step that waits for button 2 and never
-		// starts the ball.
+		// During a tutorial the button only advances the step that waits for the Start button and
+		// never starts the ball.
 		if (Singleton<TutorialManager>.Instance.IsTutorial)
 		{
 			if (Singleton<TutorialManager>.Instance.CurrentCmd == TutorialCommand.Cmd.TapButton &&
-				(int)Singleton<TutorialManager>.Instance.CurrentParam == 2)
+				(int)Singleton<TutorialManager>.Instance.CurrentParam == (int)TutorialCommand.Button.Start)
 			{
 				Singleton<TutorialManager>.Instance.IsEndAction = true;
 			}

@@ -296,7 +296,7 @@ public class HistoryManager : Singleton<HistoryManager> {
 					if (trans != null) {
 						// Puts the mesh child on layer 9, the layer every part re-created by undo
 						// or redo is given.
-						trans.gameObject.layer = 9;
+						trans.gameObject.layer = (int)Define.Layer.Put;
 					}
 				}
 

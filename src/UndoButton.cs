@@ -99,9 +99,9 @@ public class UndoButton : MonoBehaviour
         {
             // チュートリアル中
             if ((Singleton<TutorialManager>.Instance.CurrentCmd == TutorialCommand.Cmd.TapButton)
-             && ((int)Singleton<TutorialManager>.Instance.CurrentParam == 9))
+             && ((int)Singleton<TutorialManager>.Instance.CurrentParam == (int)TutorialCommand.Button.Back))
             {
-                // During the tutorial, only a TapButton command with parameter 9 accepts this tap.
+                // During the tutorial, only a TapButton command for the Back button accepts this tap.
                 // It marks the tutorial action as done and then undoes.
                 Singleton<TutorialManager>.Instance.IsEndAction = true;
             }
