@@ -140,6 +140,6 @@ public partial class Define
 	/// <summary>
 	/// World units per pixel of the reference height: 10 / 1920 ≈ 0.00521.
 	/// </summary>
-	public static float RATE_SCREEN = 1.0f / (float)BASE_SCREEN_HEIGHT * 10f;
+	public static float RATE_SCREEN = 1.0f / BASE_SCREEN_HEIGHT * 10f;
 
 }

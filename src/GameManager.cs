@@ -141,7 +141,7 @@ public class GameManager : Singleton<GameManager>
 	private void Awake()
 	{
 		// 最大スクリーンサイズ設定
-		float scale = (float)Define.BASE_SCREEN_HEIGHT / Screen.height;
+		float scale = Define.BASE_SCREEN_HEIGHT / Screen.height;
 		// Only scales down: screens taller than 1920 px render at 1920 px height, and shorter
 		// screens keep native resolution.
 		if( scale > 1.0f )

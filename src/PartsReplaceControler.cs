@@ -61,7 +61,7 @@ public class PartsReplaceControler : MonoBehaviour
                 (hit_obj.parent != null && hit_obj.parent.parent == transform.parent)))
             {
                 //仕掛けのdata取得--------------------------------------------
-                PartsBase parts = ((Component)hit_obj).gameObject.GetComponent<PartsBase>();
+                PartsBase parts = hit_obj.gameObject.GetComponent<PartsBase>();
                 if (parts == null)
                 {
                     parts = hit_obj.parent.gameObject.GetComponent<PartsBase>();
@@ -86,7 +86,7 @@ public class PartsReplaceControler : MonoBehaviour
                             }
                             PreMeshComp = mesh;
                             ChangeMaterial(PreMeshComp, true);
-                            MaterialController controller = ((Component)mesh).GetComponent<MaterialController>();
+                            MaterialController controller = mesh.GetComponent<MaterialController>();
                             if (controller != null)
                             {
                                 controller.ChangeMaterial(true);
@@ -117,7 +117,7 @@ public class PartsReplaceControler : MonoBehaviour
                                     Singleton<GameManager>.Instance.PartsPanelSelect.SetActive(true);
                                     parts.Put();
                                 },
-                                ((Component)parts).gameObject,
+                                parts.gameObject,
                                 PartsPanelOperate.Mode.Replace);
                         }
                     }
@@ -173,7 +173,7 @@ public class PartsReplaceControler : MonoBehaviour
             return;
         }
 
-        MaterialController controller = ((Component)mesh).GetComponent<MaterialController>();
+        MaterialController controller = mesh.GetComponent<MaterialController>();
         if (controller != null)
         {
             controller.ChangeMaterial(moving);

@@ -102,21 +102,21 @@ public class PartsSlope : PartsBase
 			case Define.Direction.Down:
 				// The upper edge is a full world unit above the base, which is 2 height units.
 				_PosStart	= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f + 1.0f, SetData.y + 1.0f );
-				_PosEnd		= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f, (float)SetData.y );
+				_PosEnd		= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f, SetData.y );
 				break;
 
 			case Define.Direction.Left:
 				_PosStart	= new Vector3( SetData.x + 1.0f, SetData.h * 0.5f + 1.0f, SetData.y + 0.5f );
-				_PosEnd		= new Vector3( (float)SetData.x, SetData.h * 0.5f, SetData.y + 0.5f );
+				_PosEnd		= new Vector3( SetData.x, SetData.h * 0.5f, SetData.y + 0.5f );
 				break;
 
 			case Define.Direction.Up:
-				_PosStart	= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f + 1.0f, (float)SetData.y );
+				_PosStart	= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f + 1.0f, SetData.y );
 				_PosEnd		= new Vector3( SetData.x + 0.5f, SetData.h * 0.5f, SetData.y + 1.0f );
 				break;
 
 			case Define.Direction.Right:
-				_PosStart	= new Vector3( (float)SetData.x, SetData.h * 0.5f + 1.0f, SetData.y + 0.5f );
+				_PosStart	= new Vector3( SetData.x, SetData.h * 0.5f + 1.0f, SetData.y + 0.5f );
 				_PosEnd		= new Vector3( SetData.x + 1.0f, SetData.h * 0.5f, SetData.y + 0.5f );
 				break;
 		}

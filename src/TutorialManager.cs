@@ -294,7 +294,7 @@ public class TutorialManager : Singleton< TutorialManager >
                     // 床の高さの場合.
                     int[] param = ( int[] )_Param;
                     GameObject obj = ( GameObject )Resources.Load( Define.PATH_PREFAB_TUTORIAL_BLOCK );
-                    _ViewObject = Instantiate( obj, new Vector3( ( float )param[ 0 ], param[ 2 ] * 0.5f, ( float )param[ 1 ] ), Quaternion.identity ) as GameObject;
+                    _ViewObject = Instantiate( obj, new Vector3( param[ 0 ], param[ 2 ] * 0.5f, param[ 1 ] ), Quaternion.identity ) as GameObject;
                 }else
                 {
                     // xパターンの配置場合.
