@@ -421,13 +421,11 @@ public abstract class CheckPartsBase : MonoBehaviour {
 		if(mesh != null) {
 			if(moving) {
 				// 移動中用マテリアル読み込み
-				Material mat = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
 				// Resources.Load runs on every call and the material is not cached.
-				mesh.material = mat;
+				mesh.material = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
 			} else {
 				// 移動終了用マテリアル読み込み
-				Material mat = Resources.Load(Define.MAT_PARTS_PUT) as Material;
-				mesh.material = mat;
+				mesh.material = Resources.Load(Define.MAT_PARTS_PUT) as Material;
 			}
 		}
 	}

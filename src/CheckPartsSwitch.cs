@@ -62,8 +62,7 @@ public class CheckPartsSwitch : CheckPartsBase
 		// The controller may sit on the first child instead; GetChild(0) throws if the object has
 		// no children.
 		if (con == null) {
-			Transform tgt = go.transform.GetChild(0);
-			con = tgt.GetComponent<MaterialController>();
+			con = go.transform.GetChild(0).GetComponent<MaterialController>();
 		}
 		if (con != null) {
 			con.ChangeMaterial(moving);

@@ -288,9 +288,8 @@ public class GameManager : Singleton<GameManager>
 		{
 			// The Play event is sent once per scene load from this state. A later Reset does not
 			// resend it.
-			Analytics instance  = Singleton<Analytics>.Instance;
 			string stageName = Define.StageName(this.StageNo);
-			instance.SendEvent("Play", "play", stageName, 0);
+			Singleton<Analytics>.Instance.SendEvent("Play", "play", stageName, 0);
 		}
 		Singleton<Analytics>.Instance.SendScreen("Game");
 
@@ -1264,11 +1263,9 @@ public class GameManager : Singleton<GameManager>
 		{
 			return q.x == x && q.y == y && q.h == h;
 		});
-		var ary = query;
-
-		if (ary != null && ary.Count() > 0)
+		if (query != null && query.Count() > 0)
 		{
-			var d = ary.First();
+			var d = query.First();
 
 			// The dummy shares the GameObject with its base, so destroying here also destroys the
 			// object the other entry refers to.
@@ -1307,9 +1304,7 @@ public class GameManager : Singleton<GameManager>
 		{
 			return q.x == x && q.y == y && q.h == h;
 		});
-		var ary = query;
-
-		if (ary != null && ary.Count() > 0)
+		if (query != null && query.Count() > 0)
 		{
 			return true;
 		}
@@ -1331,11 +1326,9 @@ public class GameManager : Singleton<GameManager>
 		{
 			return q.x == x && q.y == y && q.h == h;
 		});
-		var ary = query;
-
-		if (ary != null && ary.Count() > 0)
+		if (query != null && query.Count() > 0)
 		{
-			return ary.First().Parts;
+			return query.First().Parts;
 		}
 
 		return Define.Parts.None;
@@ -1347,11 +1340,9 @@ public class GameManager : Singleton<GameManager>
 		{
 			return q.x == x && q.y == y && q.h == h;
 		});
-		var ary = query;
-
-		if (ary != null && ary.Count() > 0)
+		if (query != null && query.Count() > 0)
 		{
-			return ary.First();
+			return query.First();
 		}
 
 		return null;
@@ -1785,9 +1776,8 @@ public class GameManager : Singleton<GameManager>
 	// ================================================================================
 	public void AddObjectForce(PartsBase comp)
 	{
-		foreach (PartsData _parts in Singleton<GameManager>.Instance.PartsList)
+		foreach (PartsData parts in Singleton<GameManager>.Instance.PartsList)
 		{
-			PartsData parts = _parts;
 			if (parts.parts == comp.SetData.Parts)
 			{
 				--parts.num;
@@ -1957,9 +1947,7 @@ public class GameManager : Singleton<GameManager>
 			return false;
 		}
 
-		var obj = Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList];
-
-		return obj.parts == parts;
+		return Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList].parts == parts;
 	}
 
 	public void DisableSelectingParts()
@@ -1987,8 +1975,7 @@ public class GameManager : Singleton<GameManager>
 			// Index -1 throws ArgumentOutOfRangeException, which is mapped to None.
 			try
 			{
-				var obj = Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList];
-				return obj.parts;
+				return Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList].parts;
 			}
 			catch
 			{
@@ -2003,8 +1990,7 @@ public class GameManager : Singleton<GameManager>
 		{
 			try
 			{
-				var obj = Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList];
-				return obj;
+				return Singleton<GameManager>.Instance.PartsList[Singleton<GameManager>.Instance._IndexPartsList];
 			}
 			catch
 			{
@@ -2147,9 +2133,8 @@ public class GameManager : Singleton<GameManager>
 			{
 				_IsClearAnalytics = true;
 				{
-					Analytics instance = Singleton<Analytics>.Instance;
 					string stageName = Define.StageName(Singleton<GameManager>.Instance.StageNo);
-					instance.SendEvent("Clear", "clear", stageName, 0);
+					Singleton<Analytics>.Instance.SendEvent("Clear", "clear", stageName, 0);
 				}
 			}
 

@@ -99,9 +99,8 @@ public class Hint : MonoBehaviour
 
     private void ExecViewHint()
     {
-        Sprite sprite =
+        Image.sprite =
             Sprite.Create(AnswerTex, new Rect(0, 0, AnswerTex.width, AnswerTex.height), new Vector2(0.5f, 0.5f));
-        Image.sprite = sprite;
 
         //spriteの拡大/縮小を縦横比を保って行う処理
         var parentWidth = ((RectTransform)Image.transform).rect.width;
@@ -202,8 +201,7 @@ public class Hint : MonoBehaviour
         Hud.enabled = false;
         _RenderTex = new RenderTexture(Screen.width, Screen.height, 24);
         _RenderTex.enableRandomWrite = false;
-        GameObject go = GameObject.Find("Main Camera");
-        Camera camera = go.GetComponent<Camera>();
+        Camera camera = GameObject.Find("Main Camera").GetComponent<Camera>();
         camera.targetTexture = _RenderTex;
 
         // Reading pixels is only valid once the frame has finished rendering.

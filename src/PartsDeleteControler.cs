@@ -76,8 +76,7 @@ public class PartsDeleteControler : MonoBehaviour
 					else if( mesh != null )
                     {
                         // マテリアルを変更
-                        Material mat = Resources.Load( Define.MAT_PARTS_MOVING ) as Material;
-                        mesh.material = mat;
+                        mesh.material = Resources.Load( Define.MAT_PARTS_MOVING ) as Material;
                     }
 				}
 
@@ -141,8 +140,7 @@ public class PartsDeleteControler : MonoBehaviour
 		else
 		{
 			// マテリアルを戻す
-			Material mat = Resources.Load( Define.MAT_PARTS_PUT ) as Material;
-			mesh.material = mat;
+			mesh.material = Resources.Load( Define.MAT_PARTS_PUT ) as Material;
 		}
 	}
 }

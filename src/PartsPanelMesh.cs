@@ -70,8 +70,7 @@ public class PartsPanelMesh : MonoBehaviour
 
 		// パーツの向きを指定する
 		Vector3 angles;
-		Quaternion rot = transform.rotation;
-		angles = rot.eulerAngles;
+		angles = transform.rotation.eulerAngles;
 		angles.x = angles.z = 0.0f;
 		// Each direction step is 90 degrees, offset by 180; direction 1 gives a y rotation of 270.
 		// x and z are zeroed so only yaw remains.

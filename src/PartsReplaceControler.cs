@@ -93,8 +93,7 @@ public class PartsReplaceControler : MonoBehaviour
                             }
                             else if (mesh != null)
                             {
-                                Material mat = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
-                                mesh.material = mat;
+                                mesh.material = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
                             }
 
                             // Kept so cancelling can undo any rotation made while moving.
@@ -186,13 +185,11 @@ public class PartsReplaceControler : MonoBehaviour
         }
         else if (moving)
         {
-            Material mat = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
-            mesh.material = mat;
+            mesh.material = Resources.Load(Define.MAT_PARTS_MOVING) as Material;
         }
         else
         {
-            Material mat = Resources.Load(Define.MAT_PARTS_PUT) as Material;
-            mesh.material = mat;
+            mesh.material = Resources.Load(Define.MAT_PARTS_PUT) as Material;
             PreMeshComp = null;
         }
     }

@@ -152,10 +152,8 @@ public class ScreenShot : MonoBehaviour
 
         File.WriteAllBytes(_Path, texSS.EncodeToPNG());
 
-        Sprite s = Sprite.Create(
+        this.Image.sprite = Sprite.Create(
             texSS, new Rect(0, 0, Screen.width, h), new Vector2(0.5f, 0.5f));
-
-        this.Image.sprite = s;
 
         EnableShare(false);
 
@@ -211,8 +209,7 @@ public class ScreenShot : MonoBehaviour
         // 一つ前は消しておく
         if (_TwitterIndex > 0)
         {
-            string del = _Path + "_" + (_TwitterIndex - 1);
-            File.Delete(del);
+            File.Delete(_Path + "_" + (_TwitterIndex - 1));
         }
 
         string cp = _Path + "_" + _TwitterIndex;

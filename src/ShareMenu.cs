@@ -227,8 +227,7 @@ public class ShareMenu : MonoBehaviour
     {
         // Streaming assets can sit inside the Android package, so the file is read through WWW
         // rather than File.
-        string org = Application.streamingAssetsPath + "/share.png";
-        WWW www = new WWW(org);
+        WWW www = new WWW(Application.streamingAssetsPath + "/share.png");
         yield return www;
 
         // jpg じゃダメだった

@@ -202,8 +202,7 @@ public class StageSelect : MonoBehaviour
 					// A bonus panel is inserted after every 10 stages (two rows of Row=5), so each
 					// 20-stage page gets one bonus after its first 10 and, via the next page's
 					// start or the final call, one after its second 10.
-					int no = bonus_no;
-					initBonus( no );
+					initBonus( bonus_no );
 				}
 
 				parent = GameObject.Instantiate( prefab, Vector3.zero, Quaternion.identity ) as GameObject;
@@ -276,8 +275,7 @@ public class StageSelect : MonoBehaviour
 		{
 			// Final bonus panel for the last 10 stages, which the loop never reaches because it
 			// only inserts at the start of a row.
-			int no = bonus_no;
-			initBonus( no );
+			initBonus( bonus_no );
 		}
 
 		// スクロールバー初期化
@@ -664,8 +662,7 @@ public class StageSelect : MonoBehaviour
 		var rect = ScrollViewContext.GetComponent<RectTransform>();
 		var pos = rect.localPosition;
 		// Frame-rate independent: at 60 fps each frame moves about 58 units.
-		float speed = ScrollSpeed * Time.deltaTime;
-		pos.x -= speed;
+		pos.x -= ScrollSpeed * Time.deltaTime;
 
 		// 停止チェック
 		if( pos.x <= -_Page[_PageNum].Scroll.localPosition.x )
@@ -684,8 +681,7 @@ public class StageSelect : MonoBehaviour
 	{
 		var rect = ScrollViewContext.GetComponent<RectTransform>();
 		var pos = rect.localPosition;
-		float speed = ScrollSpeed * Time.deltaTime;
-		pos.x += speed;
+		pos.x += ScrollSpeed * Time.deltaTime;
 
 		// 停止チェック
 		if( pos.x >= -_Page[_PageNum].Scroll.localPosition.x )

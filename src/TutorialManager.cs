@@ -374,8 +374,7 @@ public class TutorialManager : Singleton< TutorialManager >
                 }
                 if( texturePath.Length > 0 )
                 {
-                    PartsPanelOperate ope = GameManager.Instance.PartsPanelOperate;
-                    ope.Arrow.texture = Resources.Load< Texture >( texturePath );
+                    GameManager.Instance.PartsPanelOperate.Arrow.texture = Resources.Load< Texture >( texturePath );
                 }
 
                 _Result = delegate()
