@@ -220,8 +220,8 @@ public class Ball : MonoBehaviour {
 			if (_MovingBehavior == null) {
 				if (H == 0) {
 					_MovingBehavior = MoveStraight;
-				} else if (GameManager.Instance.IsTunnel(X,Y,H) != -1) {
-					_EnterTunnelIndex = GameManager.Instance.IsTunnel(X,Y,H);
+				} else if (GameManager.Instance.GetTunnelIndex(X,Y,H) != -1) {
+					_EnterTunnelIndex = GameManager.Instance.GetTunnelIndex(X,Y,H);
 					_Move = MoveTunnel;
 					H = NextH;
 					Trans = 0.0f;
@@ -293,8 +293,8 @@ public class Ball : MonoBehaviour {
 						isChange = true;
 					}
 				} else {
-					if (GameManager.Instance.IsTunnel(newX,newY,newH) != -1) {
-						_EnterTunnelIndex	= GameManager.Instance.IsTunnel(newX,newY,newH);
+					if (GameManager.Instance.GetTunnelIndex(newX,newY,newH) != -1) {
+						_EnterTunnelIndex	= GameManager.Instance.GetTunnelIndex(newX,newY,newH);
 						_Move			= MoveTunnel;
 						H 			= NextH;
 						Trans 			= 0.0f;

@@ -616,10 +616,10 @@ public class GameManager : Singleton<GameManager>
 	{
 		StageAsset.StageData stage = _CurrentStage;
 
-		GameObject obj = Resources.Load(Define.PATH_PREFAB_BALL) as GameObject;
-		GameObject res = Instantiate(obj, _PosBall, Quaternion.identity) as GameObject;
-		res.name = Define.GO_NAME_BALL;
-		_Ball = res.GetComponent<Ball>();
+		GameObject prefab = Resources.Load(Define.PATH_PREFAB_BALL) as GameObject;
+		GameObject ball = Instantiate(prefab, _PosBall, Quaternion.identity) as GameObject;
+		ball.name = Define.GO_NAME_BALL;
+		_Ball = ball.GetComponent<Ball>();
 		_Ball.Dir = _DirBall;
 
 		// Grid coordinates for a wall start lie just outside the floor. A left start sits at y =
@@ -764,10 +764,10 @@ public class GameManager : Singleton<GameManager>
 
 		StageAsset.StageData stage = _CurrentStage;
 
-		GameObject obj0 = Resources.Load(Define.PATH_PREFAB_TUNNEL0) as GameObject;
-		GameObject obj1 = Resources.Load(Define.PATH_PREFAB_TUNNEL1) as GameObject;
+		GameObject prefabTunnel0 = Resources.Load(Define.PATH_PREFAB_TUNNEL0) as GameObject;
+		GameObject prefabTunnel1 = Resources.Load(Define.PATH_PREFAB_TUNNEL1) as GameObject;
 		_Tunnel = new TunnelData[stage.Tunnel.Length];
-		int ni = 0;
+		int tunnelIndex = 0;
 		foreach (var tunnel in stage.Tunnel)
 		{
 			// 配置
@@ -776,12 +776,12 @@ public class GameManager : Singleton<GameManager>
 			{
 				// Tunnel id 0 uses a separate prefab. Any other id uses the second prefab, and
 				// tunnels pair up by equal id.
-				obj = Instantiate(obj0, new Vector3(tunnel.x, tunnel.y * 0.5f, 0.0f), Quaternion.identity) as GameObject;
+				obj = Instantiate(prefabTunnel0, new Vector3(tunnel.x, tunnel.y * 0.5f, 0.0f), Quaternion.identity) as GameObject;
 				obj.name = Define.GO_NAME_PARTS_TUNNEL0;
 			}
 			else
 			{
-				obj = Instantiate(obj1, new Vector3(tunnel.x, tunnel.y * 0.5f, 0.0f), Quaternion.identity) as GameObject;
+				obj = Instantiate(prefabTunnel1, new Vector3(tunnel.x, tunnel.y * 0.5f, 0.0f), Quaternion.identity) as GameObject;
 				obj.name = Define.GO_NAME_PARTS_TUNNEL1;
 			}
 
@@ -832,21 +832,21 @@ public class GameManager : Singleton<GameManager>
 			Transform plate = mesh.transform.FindChild("plate");
 			Renderer renderer = plate.GetComponent<Renderer>();
 
-			_Tunnel[ni] = new TunnelData();
+			_Tunnel[tunnelIndex] = new TunnelData();
 			// renderer.material returns a per-instance copy, so dimming this tunnel does not
 			// affect other tunnels sharing the asset material.
-			_Tunnel[ni].Mat = renderer.material;
-			_Tunnel[ni].BaseColor = renderer.material.color;
+			_Tunnel[tunnelIndex].Mat = renderer.material;
+			_Tunnel[tunnelIndex].BaseColor = renderer.material.color;
 
 			// Starts dimmed: half base colour and 10% emission. SetTunnelPos restores full colour
 			// once the tunnel is used, and ResetTunnel repeats these factors.
-			renderer.material.color = _Tunnel[ni].BaseColor * 0.5f;
+			renderer.material.color = _Tunnel[tunnelIndex].BaseColor * 0.5f;
 			renderer.material.EnableKeyword("_EMISSION");
-			renderer.material.SetColor("_EmissionColor", _Tunnel[ni].BaseColor * 0.1f);
+			renderer.material.SetColor("_EmissionColor", _Tunnel[tunnelIndex].BaseColor * 0.1f);
 
-			_Tunnel[ni].Id = tunnel.id;
+			_Tunnel[tunnelIndex].Id = tunnel.id;
 
-			++ni;
+			++tunnelIndex;
 
 			StartController start = obj.GetComponent<StartController>();
 			if(start != null)
@@ -872,9 +872,9 @@ public class GameManager : Singleton<GameManager>
 		GameObject obj_stage = GameObject.Find(Define.GO_NAME_STAGE);
 		GameObject obj_set = GameObject.Find(Define.GO_NAME_STAGE + "/" + Define.GO_NAME_SET);
 		DestroyObject(obj_set);
-		GameObject o = new GameObject();
-		o.name = Define.GO_NAME_SET;
-		o.transform.parent = obj_stage.transform;
+		GameObject setRoot = new GameObject();
+		setRoot.name = Define.GO_NAME_SET;
+		setRoot.transform.parent = obj_stage.transform;
 
 		// 配置
 		foreach (var stage_parts in stage.StageParts)
@@ -884,7 +884,7 @@ public class GameManager : Singleton<GameManager>
 			// tall.
 			if (stage_parts.xx < 0 && stage_parts.yy < 0 && stage_parts.hh < 0)
 			{
-				CreateStageObjectSub(stage_parts.x, stage_parts.y, stage_parts.h, stage_parts.Parts, o);
+				CreateStageObjectSub(stage_parts.x, stage_parts.y, stage_parts.h, stage_parts.Parts, setRoot);
 			}
 			else
 			{
@@ -894,7 +894,7 @@ public class GameManager : Singleton<GameManager>
 					{
 						for (int hh = stage_parts.h; hh <= stage_parts.hh; hh += 2)
 						{
-							CreateStageObjectSub(xx, yy, hh, stage_parts.Parts, o);
+							CreateStageObjectSub(xx, yy, hh, stage_parts.Parts, setRoot);
 						}
 					}
 				}
@@ -905,7 +905,7 @@ public class GameManager : Singleton<GameManager>
 	/// <summary>
 	/// ステージパーツ作成
 	/// </summary>
-	private void CreateStageObjectSub(int x, int y, int h, Define.Parts parts, GameObject stage)
+	private void CreateStageObjectSub(int x, int y, int h, Define.Parts parts, GameObject parent)
 	{
 		GameObject prefab = null;
 
@@ -946,7 +946,7 @@ public class GameManager : Singleton<GameManager>
 
 					AddObject(comp.SetData);
 				}
-				obj.transform.parent = stage.transform;
+				obj.transform.parent = parent.transform;
 			}
 
 			if(backup_parts == Define.Parts.Switch)
@@ -989,85 +989,85 @@ public class GameManager : Singleton<GameManager>
 	/// 設置専用オブジェクト作成
 	/// </summary>
 	/// <param name="obj"></param>
-	private void CreateCheckPartsObject(PartsData obj)
+	private void CreateCheckPartsObject(PartsData partsData)
 	{
 		// No preview is made once the stock is used up; the current selection stays as it is.
-		if (obj.num <= 0)
+		if (partsData.num <= 0)
 		{
 			return;
 		}
 
 		GameObject go = GameObject.Find(Define.GO_NAME_PARTS_DUMMY);
 
-		GameObject parts = new GameObject();
+		GameObject checkObject = new GameObject();
 
 		// Only one preview exists at a time, so the previous selection is destroyed first.
 		DestroyObject(Singleton<GameManager>.Instance._SelectingObject);
-		Singleton<GameManager>.Instance._SelectingObject = parts;
+		Singleton<GameManager>.Instance._SelectingObject = checkObject;
 
-		parts.transform.parent = go.transform;
+		checkObject.transform.parent = go.transform;
 
 		CheckPartsBase comp = null;
 
-		switch (obj.parts)
+		switch (partsData.parts)
 		{
 			case Define.Parts.HalfSlope:
 			{
-				comp = parts.AddComponent<CheckPartsHalfSlope>();
+				comp = checkObject.AddComponent<CheckPartsHalfSlope>();
 			}
 			break;
 
 			case Define.Parts.HalfBlock:
 			{
-				comp = parts.AddComponent<CheckPartsHalfBlock>();
+				comp = checkObject.AddComponent<CheckPartsHalfBlock>();
 			}
 			break;
 
 			case Define.Parts.Arrow:
 			{
-				comp = parts.AddComponent<CheckPartsArrow>();
+				comp = checkObject.AddComponent<CheckPartsArrow>();
 			}
 			break;
 
 			case Define.Parts.Slope:
 			{
-				comp = parts.AddComponent<CheckPartsSlope>();
+				comp = checkObject.AddComponent<CheckPartsSlope>();
 			}
 			break;
 
 			case Define.Parts.Block:
 			{
-				comp = parts.AddComponent<CheckPartsBlock>();
+				comp = checkObject.AddComponent<CheckPartsBlock>();
 			}
 			break;
 
 			case Define.Parts.Elevator:
 			{
-				comp = parts.AddComponent<CheckPartsElevator>();
+				comp = checkObject.AddComponent<CheckPartsElevator>();
 			}
 			break;
 
 			case Define.Parts.Dash:
 			{
-				comp = parts.AddComponent<CheckPartsConveyor>();
+				comp = checkObject.AddComponent<CheckPartsConveyor>();
 			}
 			break;
 
 			case Define.Parts.LightBlock:
 			{
-				comp = parts.AddComponent<CheckPartsLightBlock>();
+				comp = checkObject.AddComponent<CheckPartsLightBlock>();
 			}
 			break;
 
 			case Define.Parts.Bridge:
 			{
-				comp = parts.AddComponent<CheckPartsBridge>();
+				comp = checkObject.AddComponent<CheckPartsBridge>();
 			}
 			break;
 
 			case Define.Parts.Switch:
 			{
-				comp = parts.AddComponent<CheckPartsSwitch>();
+				comp = checkObject.AddComponent<CheckPartsSwitch>();
 			}
 			break;
 		}
@@ -1075,25 +1075,25 @@ public class GameManager : Singleton<GameManager>
 		if (comp != null)
 		{
 			// Every new selection resets the facing to Down.
-			obj.Dir = Define.Direction.Down;
+			partsData.Dir = Define.Direction.Down;
 
 			// 設置成功
 			comp.OnPutObject = () => {
 
 				// The closures capture this PartsData, so placements and removals adjust the
 				// shared count in PartsList.
-				--obj.num;
+				--partsData.num;
 			};
 
 			// 設置解除
 			comp.OnEraseObject = () => 
 			{
-				++obj.num;
+				++partsData.num;
 			};
 
 			// 方向を取得
 			comp.OnGetDirection = () => {
-				return obj.Dir;
+				return partsData.Dir;
 			};
 		}
 
@@ -1192,21 +1192,21 @@ public class GameManager : Singleton<GameManager>
 
 			// First() throws when PartsList has no entry of this kind, so the null check after it
 			// never catches that case.
-			var obj = Singleton<GameManager>.Instance.PartsList.Where( q => q.parts == parts.GetParts).First();
-			if (obj != null)
+			var partsData = Singleton<GameManager>.Instance.PartsList.Where( q => q.parts == parts.GetParts).First();
+			if (partsData != null)
 			{
-				Singleton<GameManager>.Instance._IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
+				Singleton<GameManager>.Instance._IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(partsData);
 
 				// 設置成功
 				comp.OnPutObject = () => {
 
-					--obj.num;
+					--partsData.num;
 				};
 
 				// 設置解除
 				comp.OnEraseObject = () =>
 				{
-					++obj.num;
+					++partsData.num;
 				};
 			}
 		}
@@ -1400,7 +1400,7 @@ public class GameManager : Singleton<GameManager>
 	/// <param name="y"></param>
 	/// <param name="h"></param>
 	/// <returns></returns>
-	public int IsTunnel( int x, int y, int h )
+	public int GetTunnelIndex( int x, int y, int h )
 	{
 		int index = -1;
 
@@ -1469,9 +1469,9 @@ public class GameManager : Singleton<GameManager>
 				{
 					// Every tunnel sharing this id is lit at full colour, including the entry
 					// tunnel.
-					if( tunnel_data.Id == tunnel.id && tunnel_data.Flag == false )
+					if( tunnel_data.Id == tunnel.id && tunnel_data.IsOpened == false )
 					{
-						tunnel_data.Flag = true;
+						tunnel_data.IsOpened = true;
 						tunnel_data.Mat.color = tunnel_data.BaseColor;
 						tunnel_data.Mat.SetColor("_EmissionColor", tunnel_data.BaseColor);
 					}
@@ -1484,17 +1484,17 @@ public class GameManager : Singleton<GameManager>
 		if( _OpenedGoal == false )
 		{
 			// ゴール生成
-			bool isAllOn = false;
+			bool isAnyClosed = false;
 			foreach( var tunnel_data in _Tunnel )
 			{
-				if( tunnel_data.Flag == false )
+				if( tunnel_data.IsOpened == false )
 				{
-					isAllOn = true;
+					isAnyClosed = true;
 					break;
 				}
 			}
 
-			if (isAllOn == false)
+			if (isAnyClosed == false)
 			{
 				_GoalAnimation.Play();
 
@@ -1540,18 +1540,18 @@ public class GameManager : Singleton<GameManager>
 	/// <summary>
 	/// ゴールを有効にするか
 	/// </summary>
-	/// <param name="flag"></param>
-	private void EnableGoal(bool flag)
+	/// <param name="open"></param>
+	private void EnableGoal(bool open)
 	{
 		// An open goal gets the loop effect, and the gate is hidden. A closed goal shows the gate.
-		if( flag )
+		if( open )
 		{
 			CreateGoalLoopEffect();
 		}
 
-		_OpenedGoal = flag;
+		_OpenedGoal = open;
 		Transform gate = _GoalComp.transform.FindChild("gate");
-		gate.gameObject.SetActive(!flag);
+		gate.gameObject.SetActive(!open);
 	}
 
 	private void ResetTunnel()
@@ -1563,7 +1563,7 @@ public class GameManager : Singleton<GameManager>
 
 		foreach ( var tunnel_data in _Tunnel )
 		{
-			tunnel_data.Flag = false;
+			tunnel_data.IsOpened = false;
 			tunnel_data.Mat.color = tunnel_data.BaseColor * 0.5f;
 			tunnel_data.Mat.SetColor("_EmissionColor", tunnel_data.BaseColor * 0.1f);
 		}
@@ -1797,8 +1797,8 @@ public class GameManager : Singleton<GameManager>
 
 	private void CreateGoalLoopEffect()
 	{
-		GameObject obj = Resources.Load(Define.EFT_GOAL_LOOP) as GameObject;
-		GameObject effect = Instantiate(obj, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject prefab = Resources.Load(Define.EFT_GOAL_LOOP) as GameObject;
+		GameObject effect = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
 
 		effect.transform.SetParent(this._GoalComp.transform, false);
 	}
@@ -1893,14 +1893,14 @@ public class GameManager : Singleton<GameManager>
 	{
 		public Material Mat;
 		public Color BaseColor;
-		public bool Flag;
+		public bool IsOpened;
 		public int Id;
 
 		public TunnelData()
 		{
 			Mat = null;
 			BaseColor = Color.white;
-			Flag = false;
+			IsOpened = false;
 			Id = 0;
 		}
 	}
@@ -1908,11 +1908,11 @@ public class GameManager : Singleton<GameManager>
 	public void GetPartsInfo(Define.Parts parts, out int num)
 	{
 		num = 0;
-		foreach (PartsData _parts in Singleton<GameManager>.Instance.PartsList )
+		foreach (PartsData partsData in Singleton<GameManager>.Instance.PartsList )
 		{
-			if( _parts.parts == parts )
+			if( partsData.parts == parts )
 			{
-				num = _parts.num;
+				num = partsData.num;
 				break;
 			}
 		}
@@ -1925,18 +1925,18 @@ public class GameManager : Singleton<GameManager>
 	public void OnPartsPanel(Define.Parts parts)
 	{
 		// First() throws when this kind is absent from the stage's parts list.
-		var obj = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == parts).First();
+		var partsData = Singleton<GameManager>.Instance.PartsList.Where(q => q.parts == parts).First();
 		// Selecting the part that is already selected does nothing, so its preview is not rebuilt.
-		if (Singleton<GameManager>.Instance._IndexPartsList == Singleton<GameManager>.Instance.PartsList.IndexOf(obj))
+		if (Singleton<GameManager>.Instance._IndexPartsList == Singleton<GameManager>.Instance.PartsList.IndexOf(partsData))
 		{
 			return;
 		}
 
 		// When the stock is empty no preview is made, but the index is still recorded.
 		// UpdatePartsPanel recreates the preview when stock returns.
-		CreateCheckPartsObject(obj);
+		CreateCheckPartsObject(partsData);
 
-		Singleton<GameManager>.Instance._IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(obj);
+		Singleton<GameManager>.Instance._IndexPartsList = Singleton<GameManager>.Instance.PartsList.IndexOf(partsData);
 	}
 
 
@@ -2067,14 +2067,14 @@ public class GameManager : Singleton<GameManager>
 	{
 		// Pressing delete while the delete controller is active turns it off and re-enables
 		// placement. Otherwise it clears any selection and enters delete mode.
-		bool action = false;
+		bool wasDeleteMode = false;
 
 		if (Singleton<GameManager>.Instance._SelectingObject != null)
 		{
 			GameObject delete = GameObject.Find(Define.GO_PATH_DELETE_CTRL);
 			if (Singleton<GameManager>.Instance._SelectingObject == delete)
 			{
-				action = true;
+				wasDeleteMode = true;
 				if (_Replace != null)
 				{
 					_Replace.enabled = true;
@@ -2086,7 +2086,7 @@ public class GameManager : Singleton<GameManager>
 		Singleton<GameManager>.Instance._SelectingObject = null;
 		Singleton<GameManager>.Instance._IndexPartsList = -1;
 
-		if (!action)
+		if (!wasDeleteMode)
 		{
 			Erase();
 		}
@@ -2117,14 +2117,14 @@ public class GameManager : Singleton<GameManager>
 	public void OnClearWindow()
 	{
 		// Save index 80 is checked for the bonus episode review trigger.
-		const int Length_CalcNextEpisode = Define.START_BONUS_STAGE + 3;
+		const int NextEpisodeStageNo = Define.START_BONUS_STAGE + 3;
 		
 		{
 			// Release and clear states are captured before ClearStage, so only changes caused by
 			// this clear trigger a review prompt. The indices are save slots.
 			bool is_released_calc3 = Singleton<SaveManager>.Instance.Stage[11].IsReleased;
 			bool is_released_calc4 = Singleton<SaveManager>.Instance.Stage[31].IsReleased;
-			bool is_clear_next_episode = Singleton<SaveManager>.Instance.Stage[Length_CalcNextEpisode].IsClear;
+			bool is_clear_next_episode = Singleton<SaveManager>.Instance.Stage[NextEpisodeStageNo].IsClear;
 
 			Singleton<SaveManager>.Instance.ClearStage(Singleton<GameManager>.Instance.StageNo);
 
@@ -2155,7 +2155,7 @@ public class GameManager : Singleton<GameManager>
 					{
 						type = 1;
 					}
-					else if (is_clear_next_episode == false && Singleton<SaveManager>.Instance.Stage[Length_CalcNextEpisode].IsClear == true)
+					else if (is_clear_next_episode == false && Singleton<SaveManager>.Instance.Stage[NextEpisodeStageNo].IsClear == true)
 					{
 						type = 2;
 					}

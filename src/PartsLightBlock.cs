@@ -125,27 +125,27 @@ public class PartsLightBlock : PartsBase
 		if( !isBlockH )
 		{
 			// トンネルがあったら調べる
-			index = GameManager.Instance.IsTunnel( SetData.x, Define.FLOOR_Y, SetData.h + 1 );
+			index = GameManager.Instance.GetTunnelIndex( SetData.x, Define.FLOOR_Y, SetData.h + 1 );
 			if( index != -1 )
 			{
-				int t, tx, th;
+				int exitX, exitY, exitH;
 				bool left;
-				GameManager.Instance.GetTunnelPos( index, out t, out tx, out th, out left );
+				GameManager.Instance.GetTunnelPos( index, out exitX, out exitY, out exitH, out left );
 				// Tunnel exit height is reduced by 1 to match the block's level.
-				SearchLightBlockForTunnel( SetData.x, Define.FLOOR_Y, SetData.h, t, tx, th - 1, left );
+				SearchLightBlockForTunnel( SetData.x, Define.FLOOR_Y, SetData.h, exitX, exitY, exitH - 1, left );
 			}
 		}
 
 		if( !isBlockW )
 		{
 			// トンネルがあったら調べる
-			index = GameManager.Instance.IsTunnel( Define.FLOOR_X, SetData.y, SetData.h + 1 );
+			index = GameManager.Instance.GetTunnelIndex( Define.FLOOR_X, SetData.y, SetData.h + 1 );
 			if( index != -1 )
 			{
-				int t, tx, th;
+				int exitX, exitY, exitH;
 				bool left;
-				GameManager.Instance.GetTunnelPos( index, out t, out tx, out th, out left );
-				SearchLightBlockForTunnel( Define.FLOOR_X, SetData.y, SetData.h, t, tx, th - 1, left );
+				GameManager.Instance.GetTunnelPos( index, out exitX, out exitY, out exitH, out left );
+				SearchLightBlockForTunnel( Define.FLOOR_X, SetData.y, SetData.h, exitX, exitY, exitH - 1, left );
 			}
 		}
 	}
