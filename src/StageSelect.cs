@@ -193,8 +193,8 @@ public class StageSelect : MonoBehaviour
 		for( int i = 0; i < Define.MAX_STAGE; ++i )
 		{
 			// ページジャンプ
-			int wrap = i % Row;
-			if( wrap == 0 )
+			int column = i % Row;
+			if( column == 0 )
 			{
 				// 親
 				if( i != 0 && ( i % 10 ) == 0 )
@@ -214,8 +214,8 @@ public class StageSelect : MonoBehaviour
 			}
 
 			// ステージパネル
-			Transform transform = parent.transform.FindChild( "panel_stage_child" + wrap );
-			transform.gameObject.SetActive( true );
+			Transform panel = parent.transform.FindChild( "panel_stage_child" + column );
+			panel.gameObject.SetActive( true );
 
 			// ステージ番号
 			int stage_no = i + 1;	
@@ -224,7 +224,7 @@ public class StageSelect : MonoBehaviour
 			if( save[stage_no].IsReleased )
 			{
 				// ステージ可能状態（出現パネル）
-				Transform tf_release = transform.FindChild( "release" );
+				Transform tf_release = panel.FindChild( "release" );
 				tf_release.gameObject.SetActive( true );
 
 				// ボタン
@@ -262,7 +262,7 @@ public class StageSelect : MonoBehaviour
 			else
 			{
 				// ステージ不可能状態（非出現パネル）
-				Transform transform_lock = transform.FindChild( "lock" );
+				Transform transform_lock = panel.FindChild( "lock" );
 				transform_lock.gameObject.SetActive( true );
 
 				// ボタン
@@ -363,8 +363,8 @@ public class StageSelect : MonoBehaviour
 	/// <summary>
 	/// ステージタッチ時
 	/// </summary>
-	/// <param name="index">Index stage.</param>
-	private void OnTouchStage( int index )
+	/// <param name="stageNo">Stage number.</param>
+	private void OnTouchStage( int stageNo )
 	{
 		// チュートリアルではありません、通常遷移です
 		if( !Singleton<FadeManager>.Instance.IsTransition )
@@ -379,23 +379,23 @@ public class StageSelect : MonoBehaviour
 		MenuConfirm.SetActive( true );
 
 		// タイトル
-		TextTitle.text = string.Format( Define.STAGE_SELECT_TEXT_CONFIRM, index );
+		TextTitle.text = string.Format( Define.STAGE_SELECT_TEXT_CONFIRM, stageNo );
 		// Bonus stages share the stage number space above START_BONUS_STAGE and replace the
 		// numbered title.
-		if( index >= Define.START_BONUS_STAGE )
+		if( stageNo >= Define.START_BONUS_STAGE )
 		{
 			// ボーナスステージテキスト
 			TextTitle.text = Define.BONUS_SELECT_TEXT_CONFIRM;
 		}
 
 		// 押されたステージ番号を保存
-		GameManager.NextStageNo = index;
+		GameManager.NextStageNo = stageNo;
 
 		// アドジェネレーション広告フッター非表示
 		Advertising.HideAdGenFooter();
 
 		// アドジェネレーション広告の矩形表示
-		if( index == 1 || index == 2 )
+		if( stageNo == 1 || stageNo == 2 )
 		{
 			// The tutorial stages show a panel instead of the rectangle ad.
 			NotAdPanel.SetActive( true );
@@ -551,8 +551,8 @@ public class StageSelect : MonoBehaviour
 	/// <summary>
 	/// ステージ解放
 	/// </summary>
-	/// <param name="num"></param>
-	private void FreeStageData( int num )
+	/// <param name="releaseCount"></param>
+	private void FreeStageData( int releaseCount )
 	{
 		// data
 		SaveManager.StageData[] save = Singleton<SaveManager>.Instance.Stage;
@@ -567,10 +567,10 @@ public class StageSelect : MonoBehaviour
 				save[i].IsReleased = true;
 
 				// 指定のステージを解放するとストップ
-				num--;
+				releaseCount--;
 				// Only stages that were still locked count, so already released stages are skipped
-				// without using up num.
-				if( num <= 0 )
+				// without using up releaseCount.
+				if( releaseCount <= 0 )
 				{
 					break;
 				}

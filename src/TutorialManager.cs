@@ -241,8 +241,8 @@ public class TutorialManager : Singleton< TutorialManager >
                 _Result = () =>{
                     _Timer += Time.deltaTime;
                     // _Param must hold a boxed float. An int there makes the unboxing throw.
-                    float timer = ( float )_Param;
-                    if( _Timer >= timer )
+                    float wait = ( float )_Param;
+                    if( _Timer >= wait )
                     {
                         return true;
                     }
@@ -293,14 +293,14 @@ public class TutorialManager : Singleton< TutorialManager >
                 {
                     // 床の高さの場合.
                     int[] param = ( int[] )_Param;
-                    GameObject obj = ( GameObject )Resources.Load( Define.PATH_PREFAB_TUTORIAL_BLOCK );
-                    _ViewObject = Instantiate( obj, new Vector3( param[ 0 ], param[ 2 ] * 0.5f, param[ 1 ] ), Quaternion.identity ) as GameObject;
+                    GameObject prefab = ( GameObject )Resources.Load( Define.PATH_PREFAB_TUTORIAL_BLOCK );
+                    _ViewObject = Instantiate( prefab, new Vector3( param[ 0 ], param[ 2 ] * 0.5f, param[ 1 ] ), Quaternion.identity ) as GameObject;
                 }else
                 {
                     // xパターンの配置場合.
                     string path = Define.PATH_PREFAB_TUTORIAL_FLOOR + ( int )_Param;
-                    GameObject obj = ( GameObject )Resources.Load( path );
-                    _ViewObject = Instantiate( obj, Vector3.zero, Quaternion.identity ) as GameObject;
+                    GameObject prefab = ( GameObject )Resources.Load( path );
+                    _ViewObject = Instantiate( prefab, Vector3.zero, Quaternion.identity ) as GameObject;
                 }
 
                 _Result = delegate()
@@ -322,11 +322,11 @@ public class TutorialManager : Singleton< TutorialManager >
             case TutorialCommand.Cmd.TapNaviOn:
             {
                 // 表示.
-                GameObject obj = ( GameObject )Resources.Load( Define.PREFAB_TUTORIAL_NAVI );
+                GameObject prefab = ( GameObject )Resources.Load( Define.PREFAB_TUTORIAL_NAVI );
                 // The parameter must be a float array holding at least x and y. The navi is
                 // parented under the text panel's canvas, keeping its local position.
                 float[] param = ( float[] )_Param;
-                _TapNavi = Instantiate( obj, new Vector3( param[ 0 ], param[ 1 ], 0.0f ), Quaternion.identity ) as GameObject;
+                _TapNavi = Instantiate( prefab, new Vector3( param[ 0 ], param[ 1 ], 0.0f ), Quaternion.identity ) as GameObject;
                 _TapNavi.transform.SetParent( TextPanel.transform.parent, false );
                 _Result = delegate()
                 {

@@ -207,17 +207,17 @@ public class TutorialText : MonoBehaviour
         {
             // 25 characters per second, e.g. a 50-character message takes 2 seconds.
             _Timer += (Time.deltaTime * 25);
-            int remain = (int)_Timer;
-            if (remain >= _Message.Length)
+            int shownLength = (int)_Timer;
+            if (shownLength >= _Message.Length)
             {
-                remain = _Message.Length;
+                shownLength = _Message.Length;
                 _FinishedDisplay = true;
                 if (_IsArrow)
                 {
                     this.Arrow.SetActive(true);
                 }
             }
-            string display = _Message.Substring(0, remain);
+            string display = _Message.Substring(0, shownLength);
 
             // If the cut ends right after a "<", the display would show a half tag. This skips
             // ahead to the end of the following closing tag so the tagged run appears in one step.
