@@ -13,7 +13,7 @@ public class Advertising {
 	/// <summary>
 	/// Counts ShowIMobileInst calls since the last full-screen ad was shown.
 	/// </summary>
-	private static int IMobileViewInterval = 0;
+	private static int IMobileViewCount = 0;
 	
 	// ADG
 	private static bool _InitAdGenHeader = false;
@@ -155,9 +155,9 @@ public class Advertising {
 	/// so on.
 	/// </summary>
 	public static void ShowIMobileInst() {
-		IMobileViewInterval++;
-		if( IMobileViewInterval >= Define.IMOBILE_VIEW_INTERVAL ) {
-			IMobileViewInterval = 0;
+		IMobileViewCount++;
+		if( IMobileViewCount >= Define.IMOBILE_VIEW_INTERVAL ) {
+			IMobileViewCount = 0;
 			IMobileSdkAdsUnityPlugin.show( Define.IMOBILE_INST_SID );
 		}
 	}

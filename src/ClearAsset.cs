@@ -112,9 +112,9 @@ public class ClearAsset : ScriptableObject
 							trans.gameObject.layer = (int)Define.Layer.Put;
 						}
 					}
-					GameObject go2 = GameObject.Find(Define.GO_NAME_PARTS_FIXED);
+					GameObject partsFixed = GameObject.Find(Define.GO_NAME_PARTS_FIXED);
 					// Throws if no object with this name is in the scene.
-					go.transform.parent = go2.transform;
+					go.transform.parent = partsFixed.transform;
 				}
 			}
 		}

@@ -58,11 +58,10 @@ public class Flick : MonoBehaviour
 		}
 
 		Vector3 pos = Input.mousePosition;
-		// Despite its name this holds the drag distance in pixels.
-		float sec = Vector3.Distance(this._Pos, pos);
+		float distance = Vector3.Distance(this._Pos, pos);
 		int deg = getDeg(this._Pos, pos);
 		// The time held since Down, so a slow drag is no flick.
-		if(IsFlick(Time.time - this._Time, sec))
+		if(IsFlick(Time.time - this._Time, distance))
 		{
 			foreach(FlickCallBackRule rule in rules)
 			{
@@ -131,7 +130,7 @@ public class Flick : MonoBehaviour
 	bool IsTouchRange()
 	{
 		RectTransform rect = this.GetComponent<RectTransform>();
-		float screenHeight = rect.rect.height;
+		float rectHeight = rect.rect.height;
 		
 		float y = Input.mousePosition.y;
 		// スクリーン解像度が違う場合の補正
@@ -139,7 +138,7 @@ public class Flick : MonoBehaviour
 		
 		// Only touches below the height of this RectTransform count, with y measured upward from
 		// the screen's bottom edge.
-		if (y < screenHeight) {
+		if (y < rectHeight) {
 			return true;
 		}
 		

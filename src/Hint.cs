@@ -103,10 +103,10 @@ public class Hint : MonoBehaviour
             Sprite.Create(AnswerTex, new Rect(0, 0, AnswerTex.width, AnswerTex.height), new Vector2(0.5f, 0.5f));
 
         //spriteの拡大/縮小を縦横比を保って行う処理
-        var parentWidth = ((RectTransform)Image.transform).rect.width;
+        var imageWidth = ((RectTransform)Image.transform).rect.width;
         // Scale factor from screen pixels to panel width, so the capture keeps its aspect ratio,
         // e.g. a 540 wide panel on a 1080 wide screen halves the captured height.
-        float width_ratio = parentWidth / Screen.width;
+        float width_ratio = imageWidth / Screen.width;
         var spriteTransform = ((RectTransform) Image.transform);
         spriteTransform.sizeDelta = new Vector2(((RectTransform)Image.transform).rect.width, AnswerTex.height * width_ratio);
 
@@ -208,7 +208,7 @@ public class Hint : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         // UI heights are in reference-layout units and are scaled to pixels; e.g. a 100 unit
-        // header at BASE_SCREEN_HEIGHT 1334 on a 2668 pixel screen is 200 pixels.
+        // header at BASE_SCREEN_HEIGHT 1920 on a 3840 pixel screen is 200 pixels.
         float header = Header.rect.height * Screen.height / Define.BASE_SCREEN_HEIGHT;
         float stage = StageNumber.rect.height * Screen.height / Define.BASE_SCREEN_HEIGHT;
         float footer = Footer.rect.height * Screen.height / Define.BASE_SCREEN_HEIGHT; 

@@ -109,7 +109,7 @@ public class HistoryManager : Singleton<HistoryManager> {
     /// Records only player-placed parts of the listed kinds; stage objects and dummy cells are
     /// skipped, so undo never touches them.
     /// </summary>
-    SetDataArray ScreenShot() {
+    SetDataArray Snapshot() {
         var sda = new SetDataArray();
 
 		for (int x = 0; x < Define.FLOOR_X; x++) {
@@ -161,7 +161,7 @@ public class HistoryManager : Singleton<HistoryManager> {
 	}
 
 	/// <summary>
-	/// Compares in scan order, which is stable because ScreenShot always walks x, then y, then h.
+	/// Compares in scan order, which is stable because Snapshot always walks x, then y, then h.
 	/// </summary>
 	bool IsDiff(SetDataArray now) {
 		if (_Stack.Count <= 0) {
@@ -190,7 +190,7 @@ public class HistoryManager : Singleton<HistoryManager> {
     /// board adds nothing.
     /// </summary>
     public void Push() {
-        var sda = ScreenShot();
+        var sda = Snapshot();
 
         if (IsDiff(sda)) {
 			for (int i = _Stack.Count-1; i >= (_Index + 1); i--) {

@@ -20,7 +20,7 @@ public class Logo : MonoBehaviour
 	void Update()
 	{
 		// Degrees per second; the negated angle turns the logo clockwise about z.
-		float speed = Time.deltaTime * RotSpeed;
-		_Trans.Rotate( 0, 0, -speed );
+		float angle = Time.deltaTime * RotSpeed;
+		_Trans.Rotate( 0, 0, -angle );
 	}
 }

@@ -22,15 +22,15 @@ public class MaterialMoving : MonoBehaviour {
 		// Each shared material is recorded once with its original colour so OnDestroy can restore
 		// it.
 		foreach (Material mat in ren.materials) {
-			bool add = false;
+			bool found = false;
 			foreach (var data in _MatList) {
 				if (data.Mat == mat) {
-					add = true;
+					found = true;
 					break;
 				}
 			}
 
-			if (!add) {
+			if (!found) {
 				var data = new MaterialData();
 				data.Mat = mat;
 				data.BaseColor = mat.color;

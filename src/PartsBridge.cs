@@ -161,22 +161,22 @@ public class PartsBridge : PartsBase {
                     if (td.Parts == Define.Parts.Slope ||
                         td.Parts == Define.Parts.HalfSlope) {
                         if (td.Dir == Define.Direction.Down) {
-							CheckList(flag, x1, y1 + 1, h);
+							MarkConnected(flag, x1, y1 + 1, h);
 						} else if (td.Dir == Define.Direction.Up) {
-							CheckList(flag, x1, y1 - 1, h);
+							MarkConnected(flag, x1, y1 - 1, h);
 						} else if (td.Dir == Define.Direction.Right) {
-							CheckList(flag, x1 - 1, y1, h);
+							MarkConnected(flag, x1 - 1, y1, h);
 						} else if (td.Dir == Define.Direction.Left) {
-							CheckList(flag, x1 + 1, y1, h);
+							MarkConnected(flag, x1 + 1, y1, h);
 						}
 						continue;
                     }
                 }
 
-                CheckList(flag, x1, y1 + 1, h);
-                CheckList(flag, x1, y1 - 1, h);
-                CheckList(flag, x1 + 1, y1, h);
-                CheckList(flag, x1 - 1, y1, h);
+                MarkConnected(flag, x1, y1 + 1, h);
+                MarkConnected(flag, x1, y1 - 1, h);
+                MarkConnected(flag, x1 + 1, y1, h);
+                MarkConnected(flag, x1 - 1, y1, h);
             }
         }
 
@@ -200,7 +200,7 @@ public class PartsBridge : PartsBase {
     }
 
 	// くっついてるオブジェクトをフラグに入れていく
-	void CheckList(bool[,] flag, int x, int y, int h) {
+	void MarkConnected(bool[,] flag, int x, int y, int h) {
 		if (x < 0) {
 			return;
 		}
@@ -227,9 +227,9 @@ public class PartsBridge : PartsBase {
 
 		flag[x, y] = true;
 
-		CheckList(flag, x, y + 1, h);
-		CheckList(flag, x, y - 1, h);
-		CheckList(flag, x + 1, y, h);
-		CheckList(flag, x - 1, y, h);
+		MarkConnected(flag, x, y + 1, h);
+		MarkConnected(flag, x, y - 1, h);
+		MarkConnected(flag, x + 1, y, h);
+		MarkConnected(flag, x - 1, y, h);
 	}
 }

@@ -30,8 +30,8 @@ public class ReviewDialog : MonoBehaviour
         _OnRightButton = eventR;
         // Each 56 units of text height adds one line of 54 to the 240 base box, e.g. a 112 tall
         // comment gives 240 + 54 * 2 = 348.
-        int newline = (int)(Comment.preferredHeight / 56.0f);
-        int newSize = 240 + 54 * newline;
+        int lineCount = (int)(Comment.preferredHeight / 56.0f);
+        int newSize = 240 + 54 * lineCount;
         Vector2 vec = Box.sizeDelta;
         vec.y = newSize;
         Box.sizeDelta = vec;

@@ -108,7 +108,7 @@ public class ShareMenu : MonoBehaviour
             AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject objActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-            AndroidJavaClass objIntentClass = new AndroidJavaClass("android.net.Uri");
+            AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
 
             AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
             // Restricting the package sends the intent straight to that app, with no chooser.
@@ -120,7 +120,7 @@ public class ShareMenu : MonoBehaviour
             if ((this.ImagePath != null) && (this.ImagePath.Length > 0))
             {
                 intentObject.Call<AndroidJavaObject>("setType", "image/*");
-                intentObject.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", objIntentClass.CallStatic<AndroidJavaObject>("parse", "file://" + this.ImagePath));
+                intentObject.Call<AndroidJavaObject>("putExtra", "android.intent.extra.STREAM", uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + this.ImagePath));
             }
             else
             {

@@ -10,13 +10,13 @@ public class test : MonoBehaviour
         IMobileSdkAdsUnityPlugin.addObserver("Advertising");
         IMobileSdkAdsUnityPlugin.start(Define.IMOBILE_SID);
 
-        IMobileIconParams iconPary = new IMobileIconParams();
+        IMobileIconParams iconParams = new IMobileIconParams();
         // Four icons of size 52 without titles, anchored bottom-left.
-        iconPary.iconNumber = 4;
-        iconPary.iconSize = 52;
-        iconPary.iconTitleEnable = false;
+        iconParams.iconNumber = 4;
+        iconParams.iconSize = 52;
+        iconParams.iconTitleEnable = false;
 
-        IMobileSdkAdsUnityPlugin.show(Define.IMOBILE_SID, IMobileSdkAdsUnityPlugin.AdType.ICON, IMobileSdkAdsUnityPlugin.AdAlignPosition.LEFT, IMobileSdkAdsUnityPlugin.AdValignPosition.BOTTOM, iconPary);
+        IMobileSdkAdsUnityPlugin.show(Define.IMOBILE_SID, IMobileSdkAdsUnityPlugin.AdType.ICON, IMobileSdkAdsUnityPlugin.AdAlignPosition.LEFT, IMobileSdkAdsUnityPlugin.AdValignPosition.BOTTOM, iconParams);
 
         Debug.Log("");
     }
